@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+using System.Windows.Forms;
+
+namespace RenteTo.Common.UI
+{
+    /// <summary>
+    /// Use MessageDialog to show message to user
+    /// </summary>
+    public static class MessageDialog
+    {
+        /// <summary>
+        /// Shows the specified message box.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="icon">The icon.</param>
+        /// <returns></returns>
+        public static DialogResult Show(string text, MessageBoxIcon icon)
+        {
+            return Show(null, text, MessageBoxButtons.OK, icon);
+        }
+
+        /// <summary>
+        /// Shows the specified exception.
+        /// </summary>
+        /// <param name="owner">The owner.</param>
+        /// <param name="exception">The exception.</param>
+        public static void Show(IWin32Window owner, Exception exception)
+        {
+            if (exception != null)
+            {
+                Show(owner, exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Shows the specified message box.
+        /// </summary>
+        /// <param name="owner">The owner.</param>
+        /// <param name="text">The text.</param>
+        /// <param name="icon">The icon.</param>
+        /// <returns></returns>
+        public static DialogResult Show(IWin32Window owner, string text, MessageBoxIcon icon)
+        {
+            return Show(owner, text, MessageBoxButtons.OK, icon);
+        }
+
+        /// <summary>
+        /// Shows the specified message box.
+        /// </summary>
+        /// <param name="owner">The owner.</param>
+        /// <param name="text">The text.</param>
+        /// <param name="buttons">The buttons.</param>
+        /// <param name="icon">The icon.</param>
+        /// <returns></returns>
+        public static DialogResult Show(IWin32Window owner, string text, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            MessageBoxOptions moptions = 0;
+
+            Control control = owner as Control;
+            bool isRtl = (control != null && control.RightToLeft == RightToLeft.Yes)
+                || CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft;
+
+            if (isRtl)
+            {
+                moptions |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
+            }
+
+            return MessageBox.Show(owner, text, Application.ProductName, buttons, icon,
+                MessageBoxDefaultButton.Button1, moptions);
+        }
+    }
+}
