@@ -240,7 +240,7 @@ namespace HandyVault
             if (e.Button.HasFlag(MouseButtons.Right))
             {
                 IList<IPluginItem> selectedItems = this.GetSelectedPluginItems();
-                PluginContextMenuEventArgs a = new PluginContextMenuEventArgs(PluginEventSource.List, item, selectedItems);
+                PluginContextMenuEventArgs a = new PluginContextMenuEventArgs(PluginEventSource.ListView, item, selectedItems);
 
                 this.OnPluginContextMenuRequest(a);
 
@@ -502,9 +502,11 @@ namespace HandyVault
             // Setting populating first keeps column width changes raised while columns are added
             // from being saved.
             this.populating = true;
-            // Clear removes both items and columns, so the columns below are rebuilt from scratch
-            // on each data source change.
-            this.Clear();
+            // Both items and columns are removed, so the columns below are rebuilt from scratch
+            // on each data source change. Items of a virtual list go with its size (Mono's Clear
+            // refuses a virtual list).
+            this.VirtualListSize = 0;
+            this.Columns.Clear();
             this.cache = null;
             this.rows = new List<IPluginListRow>();
             

@@ -319,7 +319,7 @@ namespace HandyVault
 
             if (e.Button.HasFlag(MouseButtons.Right))
             {
-                var eventArgs = new PluginContextMenuEventArgs(PluginEventSource.Tree, destinationPluginNode, new[] { dragItem });
+                var eventArgs = new PluginContextMenuEventArgs(PluginEventSource.TreeView, destinationPluginNode, new[] { dragItem });
                 OnPluginContextMenuRequest(eventArgs);
                 ContextMenuStrip = eventArgs.ContextMenuStrip;
             }

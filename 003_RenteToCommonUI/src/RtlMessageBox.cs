@@ -5,9 +5,9 @@ using System.Windows.Forms;
 namespace RenteTo.Common.UI
 {
     /// <summary>
-    /// Use MessageDialog to show message to user
+    /// Use RtlMessageBox to show message to user
     /// </summary>
-    public static class MessageDialog
+    public static class RtlMessageBox
     {
         /// <summary>
         /// Shows the specified message box.
@@ -17,7 +17,7 @@ namespace RenteTo.Common.UI
         /// <returns></returns>
         public static DialogResult Show(string text, MessageBoxIcon icon)
         {
-            return Show(null, text, MessageBoxButtons.OK, icon);
+            return Show((IWin32Window)null, text, MessageBoxButtons.OK, icon);
         }
 
         /// <summary>
@@ -55,6 +55,33 @@ namespace RenteTo.Common.UI
         /// <returns></returns>
         public static DialogResult Show(IWin32Window owner, string text, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
+            return Show(owner, text, Application.ProductName, buttons, icon);
+        }
+
+        /// <summary>
+        /// Shows the specified message box.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="caption">The caption.</param>
+        /// <param name="buttons">The buttons.</param>
+        /// <param name="icon">The icon.</param>
+        /// <returns></returns>
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return Show(null, text, caption, buttons, icon);
+        }
+
+        /// <summary>
+        /// Shows the specified message box.
+        /// </summary>
+        /// <param name="owner">The owner.</param>
+        /// <param name="text">The text.</param>
+        /// <param name="caption">The caption.</param>
+        /// <param name="buttons">The buttons.</param>
+        /// <param name="icon">The icon.</param>
+        /// <returns></returns>
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
             MessageBoxOptions moptions = 0;
 
             Control control = owner as Control;
@@ -66,7 +93,7 @@ namespace RenteTo.Common.UI
                 moptions |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
             }
 
-            return MessageBox.Show(owner, text, Application.ProductName, buttons, icon,
+            return MessageBox.Show(owner, text, caption, buttons, icon,
                 MessageBoxDefaultButton.Button1, moptions);
         }
     }

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using HandyVault.Plugins;
+using Xunit;
+
+namespace HandyVault.Tests
+{
+   public class HostTests
+   {
+      [Fact]
+      public void TreeLoadsChildrenOnExpandRefreshesSelectsAndRemoves()
+      {
+         var root = new FakeNode("Vault");
+         var folder = new FakeNode("Folder", root);
+         var item = new FakeNode("Item", root);
+         using (var form = new Form())
+         {
+            var tree = new MainTreeView();
+            form.Controls.Add(tree);
+            form.Show();
+            IPluginTreeNode selected = null;
+            tree.PluginSelectionChanged += (sender, e) => selected = e.Node;
+
+            tree.AddNode(root);
+            Assert.Equal("", tree.Nodes[0].Nodes[0].Text);
+            tree.ExpandNode(root);
+            Assert.Equal(new[] { "Folder", "Item" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+            root.ChildList.Remove(item);
+            root.Text = "Renamed";
+            tree.RefreshNode(root);
+            Assert.Equal("Renamed", tree.Nodes[0].Text);
+            Assert.Single(tree.Nodes[0].Nodes);
+
+            tree.SelectNode(folder);
+            Assert.Same(folder, tree.SelectedPluginNode);
+            Assert.Same(folder, selected);
+            Assert.True(tree.IsDescendant(root, folder));
+            Assert.Throws<ArgumentException>(() => tree.AddNode(root));
+
+            tree.RemoveNode(root);
+            Assert.Empty(tree.Nodes);
+            Assert.Null(selected);
+         }
+      }
+
+      [Fact]
+      public void ListShowsRowsAndColumnsAndResortsOnColumnClick()
+      {
+         var source = new FakeNode("Folder");
+         source.Columns.Add(new PluginColumnHeader { Text = "Name", Width = 100 });
+         source.Columns.Add(null);
+         source.ChildList.Add(new FakeRow("b", "10"));
+         source.ChildList.Add(new FakeRow("a", "9"));
+         source.ChildList.Add(new FakeNode("not a row"));
+         using (var form = new Form())
+         {
+            var list = new MainListView();
+            form.Controls.Add(list);
+            form.Show();
+            list.DataSource = source;
+
+            Assert.Equal(new[] { "Name", "Column 2" }, list.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+            Assert.Equal(2, list.VirtualListSize);
+            Assert.Equal("a", list.Items[0].Text);
+
+            ClickColumn(list, 1);
+            Assert.Equal("9", list.Items[0].SubItems[1].Text);
+            ClickColumn(list, 1);
+            Assert.Equal("10", list.Items[0].SubItems[1].Text);
+         }
+      }
+
+      private static void ClickColumn(ListView list, int column)
+      {
+         typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(list, new object[] { new ColumnClickEventArgs(column) });
+      }
+
+      [Fact]
+      public void SorterOrdersNumbersDatesAddressesAndText()
+      {
+         var sorter = new PluginSorter();
+         Assert.True(sorter.Compare("9", "10") < 0);
+         Assert.True(sorter.Compare(new DateTime(2020, 1, 2).ToString(), new DateTime(2019, 5, 6).ToString()) > 0);
+         Assert.True(sorter.Compare("10.0.0.2", "9.0.0.1") > 0);
+         Assert.Equal(0, sorter.Compare("abc", "ABC"));
+         Assert.True(sorter.Compare(null, "a") < 0);
+         Assert.True(sorter.Compare((object)new FakeRow("x", "2"), new FakeRow("y", "1")) < 0);
+         sorter.Column = 1;
+         Assert.True(sorter.Compare(new FakeRow("x", "2"), new FakeRow("y", "1")) > 0);
+
+         sorter.Sorting = SortOrder.Descending;
+         Assert.True(sorter.Compare("9", "10") > 0);
+         Assert.True(sorter.Compare(null, "a") > 0);
+         sorter.Sorting = SortOrder.None;
+         Assert.Equal(0, sorter.Compare("9", "10"));
+      }
+
+      private static MainListView FindList(Form form)
+      {
+         return (MainListView)typeof(MainForm).GetField("mainListView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+      }
+
+      [Fact]
+      public void MainFormShowsTheSelectedNodesViewOrTheList()
+      {
+         using (var form = new MainForm())
+         {
+            form.Show();
+            IPluginHost host = form;
+            var view = new TextBox();
+            var withView = new FakeNode("With view") { View = view };
+            var withoutView = new FakeNode("Without view");
+            withoutView.ChildList.Add(new FakeRow("row"));
+            var changes = new List<IPluginTreeNode>();
+            host.PluginSelectionChanged += (sender, e) => changes.Add(e.Node);
+            host.AddNode(withView);
+            host.AddNode(withoutView);
+
+            host.SelectNode(withView);
+            Assert.Contains(withView, changes);
+            Assert.NotNull(view.Parent);
+            Assert.False(FindList(form).Visible);
+
+            host.SelectNode(withoutView);
+            Assert.Null(view.Parent);
+            Assert.True(FindList(form).Visible);
+            Assert.Same(withoutView, FindList(form).DataSource);
+         }
+      }
+
+      [Fact]
+      public void MainFormMergesAPluginsMenu()
+      {
+         using (var form = new MainForm())
+         {
+            var menu = new MenuStrip();
+            menu.Items.Add(new ToolStripMenuItem("&Tools") { MergeAction = MergeAction.Insert, MergeIndex = 1 });
+            Assert.True(((IPluginHost)form).MergeMainMenu(menu));
+            Assert.Equal(new[] { "&File", "&Tools", "&Help" }, form.MainMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Text));
+         }
+      }
+
+      [Fact]
+      public void MainFormKeepsItsBoundsAcrossRuns()
+      {
+         var bounds = new Rectangle(30, 40, 500, 350);
+         using (var form = new MainForm())
+         {
+            form.Show();
+            form.Bounds = bounds;
+            Application.DoEvents();
+            form.Close();
+         }
+         using (var form = new MainForm())
+         {
+            form.Show();
+            Assert.Equal(bounds, form.Bounds);
+            form.Close();
+         }
+      }
+   }
+}
