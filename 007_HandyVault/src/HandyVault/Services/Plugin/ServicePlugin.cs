@@ -91,7 +91,9 @@ namespace HandyVault.Services.Plugin
             var settings = new ServicePluginSettings();
             settings.OpenedFiles.Clear();
             settings.OpenedFiles.AddRange(openedFiles.Select(openedFile => openedFile.FileName).ToArray());
-            
+            // Assigned again, since Mono saves a collection changed in place only then.
+            settings["OpenedFiles"] = settings.OpenedFiles;
+
             settings.Save();
             
             Dispose();
@@ -157,7 +159,7 @@ namespace HandyVault.Services.Plugin
             using (var columnsDialog = new ColumnsDialog())
             {
                 columnsDialog.AvailableColumns.AddRange(contextEntityNode.Client.GetChildAttributeNames(contextEntityNode.Entity));
-                columnsDialog.AddedColumns.AddRange(stringCollection.ToArray());
+                columnsDialog.AddedColumns.AddRange(StringCollectionExtensions.ToArray(stringCollection));
 
                 if (columnsDialog.ShowDialog() == DialogResult.OK)
                 {
