@@ -109,9 +109,8 @@ namespace HandyVault.Tests
       [Fact]
       public void MainFormShowsTheSelectedNodesViewOrTheList()
       {
-         using (var form = new MainForm())
+         using (var form = PluginTests.NewHost())
          {
-            form.Show();
             IPluginHost host = form;
             var view = new TextBox();
             var withView = new FakeNode("With view") { View = view };
@@ -135,14 +134,14 @@ namespace HandyVault.Tests
       }
 
       [Fact]
-      public void MainFormMergesAPluginsMenu()
+      public void MainFormMergesThePluginsMenu()
       {
-         using (var form = new MainForm())
+         using (var form = PluginTests.NewHost())
          {
-            var menu = new MenuStrip();
-            menu.Items.Add(new ToolStripMenuItem("&Tools") { MergeAction = MergeAction.Insert, MergeIndex = 1 });
-            Assert.True(((IPluginHost)form).MergeMainMenu(menu));
-            Assert.Equal(new[] { "&File", "&Tools", "&Help" }, form.MainMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Text));
+            ToolStripItemCollection items = form.MainMenuStrip.Items;
+            Assert.Equal(new[] { "&File", "&Tools", "&Help" }, items.Cast<ToolStripItem>().Select(i => i.Text));
+            Assert.Equal(new[] { "&New...", "&Open...", "", "E&xit" },
+               ((ToolStripMenuItem)items[0]).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
          }
       }
 
@@ -150,16 +149,14 @@ namespace HandyVault.Tests
       public void MainFormKeepsItsBoundsAcrossRuns()
       {
          var bounds = new Rectangle(30, 40, 500, 350);
-         using (var form = new MainForm())
+         using (var form = PluginTests.NewHost())
          {
-            form.Show();
             form.Bounds = bounds;
             Application.DoEvents();
             form.Close();
          }
-         using (var form = new MainForm())
+         using (var form = PluginTests.NewHost())
          {
-            form.Show();
             Assert.Equal(bounds, form.Bounds);
             form.Close();
          }

@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using HandyVault.Data;
+using HandyVault.Plugins;
+using HandyVault.Services;
+using HandyVault.Services.Plugin;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HandyVault.Tests
+{
+   /// <summary>The vault plugin as HandyVault.exe loads it: a MainForm that finds it beside the program.</summary>
+   public class PluginTests
+   {
+      /// <summary>Starts the host with no vault left open by an earlier run.</summary>
+      internal static MainForm NewHost()
+      {
+         var settings = new ServicePluginSettings();
+         if (settings.OpenedFiles != null)
+         {
+            settings.OpenedFiles.Clear();
+            settings["OpenedFiles"] = settings.OpenedFiles;
+            settings.Save();
+         }
+         var form = new MainForm();
+         form.Show();
+         return form;
+      }
+
+      private static T Field<T>(object owner, string name)
+      {
+         return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+      }
+
+      private static object Call(object owner, string name, params object[] arguments)
+      {
+         MethodInfo method = owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+            .Single(m => m.Name == name && m.GetParameters().Length == arguments.Length
+               && m.GetParameters().Zip(arguments, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(ok => ok));
+         return method.Invoke(owner, arguments);
+      }
+
+      private static ServicePlugin Plugin(MainForm form)
+      {
+         return Field<List<IHandyVaultPlugin>>(form, "plugins").OfType<ServicePlugin>().Single();
+      }
+
+      /// <summary>Answers the next modal dialog of the type once it shows.</summary>
+      internal static void WhenShown<T>(Action<T> answer) where T : Form
+      {
+         var timer = new Timer { Interval = 50 };
+         timer.Tick += (sender, e) =>
+         {
+            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (dialog != null)
+            {
+               timer.Dispose();
+               answer(dialog);
+            }
+         };
+         timer.Start();
+      }
+
+      internal static void EnterPasswords(PasswordDialog dialog, string password, string confirm)
+      {
+         dialog.OldPassword = password;
+         dialog.NewPassword = password;
+         Field<TextBox>(dialog, "confirmTextBox").Text = confirm;
+         Field<Button>(dialog, "okButton").PerformClick();
+      }
+
+      private static void AnswerMessageBox(DialogResult result)
+      {
+         var timer = new Timer { Interval = 50 };
+         timer.Tick += (sender, e) =>
+         {
+            Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+            if (box != null)
+            {
+               timer.Dispose();
+               box.DialogResult = result;
+            }
+         };
+         timer.Start();
+      }
+
+      /// <summary>Makes a vault with File > New: the password is asked twice.</summary>
+      private static EntityNode NewVault(MainForm form, string fileName, string password)
+      {
+         WhenShown<PasswordDialog>(dialog => EnterPasswords(dialog, password, password));
+         Call(Plugin(form), "NewFile", fileName);
+         return (EntityNode)Field<MainTreeView>(form, "mainTreeView").Nodes.Cast<TreeNode>().Last().Tag;
+      }
+
+      private static void RequestMenu(MainForm form, EntityNode node)
+      {
+         Call(Plugin(form), "HostPluginContextMenuRequest", form, new PluginContextMenuEventArgs(PluginEventSource.TreeView, node, new IPluginItem[] { node }));
+      }
+
+      private static EntityNode NewChild(MainForm form, EntityNode parent, string typeName)
+      {
+         RequestMenu(form, parent);
+         var item = new ToolStripMenuItem(typeName);
+         Call(Plugin(form), "NewEntityToolStripMenuItemClick", item, EventArgs.Empty);
+         return (EntityNode)Field<MainTreeView>(form, "mainTreeView").SelectedPluginNode;
+      }
+
+      [Fact]
+      public void NewVaultAsksThePasswordTwiceAndRefusesAMismatch()
+      {
+         string fileName = DataTests.NewFileName();
+         using (MainForm form = NewHost())
+         {
+            WhenShown<PasswordDialog>(dialog =>
+            {
+               AnswerMessageBox(DialogResult.OK);
+               EnterPasswords(dialog, "one", "two");
+               Assert.True(dialog.Visible);
+               Field<TextBox>(dialog, "confirmTextBox").Text = "one";
+               Field<Button>(dialog, "cancelButton").PerformClick();
+            });
+            Call(Plugin(form), "NewFile", fileName);
+            Assert.False(File.Exists(fileName));
+
+            EntityNode root = NewVault(form, fileName, "secret");
+            Assert.Equal(Path.GetFileNameWithoutExtension(fileName), root.Text);
+            Assert.Equal(new[] { "Folder", "Item" }, root.Client.GetEntityType("Root").Children.ToArray());
+            RequestMenu(form, root);
+            Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+         }
+         using (HandyVaultClient client = HandyVaultClient.Open(fileName, "secret"))
+         {
+            Assert.Single(client.GetEntities(null));
+         }
+      }
+
+      [Fact]
+      public void OpenRefusesAWrongPasswordAndAFileThatIsNoVault()
+      {
+         string fileName = DataTests.NewFileName();
+         HandyVaultClient.Create(fileName, "right").Dispose();
+         string notAVault = Path.GetTempFileName();
+         File.WriteAllText(notAVault, "This is a text file, and no vault at all.");
+         using (MainForm form = NewHost())
+         {
+            var tree = Field<MainTreeView>(form, "mainTreeView");
+            WhenShown<PasswordDialog>(dialog => { AnswerMessageBox(DialogResult.OK); EnterPasswords(dialog, "wrong", null); });
+            Call(Plugin(form), "OpenFile", fileName);
+            Assert.Empty(tree.Nodes);
+
+            WhenShown<PasswordDialog>(dialog => { AnswerMessageBox(DialogResult.No); EnterPasswords(dialog, "any", null); });
+            Call(Plugin(form), "OpenFile", notAVault);
+            Assert.Empty(tree.Nodes);
+
+            WhenShown<PasswordDialog>(dialog => EnterPasswords(dialog, "right", null));
+            Call(Plugin(form), "OpenFile", fileName);
+            Assert.Single(tree.Nodes);
+            RequestMenu(form, (EntityNode)tree.Nodes[0].Tag);
+            Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+         }
+      }
+
+      [Fact]
+      public void OpenVaultsReopenAtStartAndAClosedOneDoesNot()
+      {
+         string kept = DataTests.NewFileName();
+         string closed = DataTests.NewFileName();
+         using (MainForm form = NewHost())
+         {
+            NewVault(form, kept, "k");
+            EntityNode closedRoot = NewVault(form, closed, "c");
+            RequestMenu(form, closedRoot);
+            Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+            form.Close();
+         }
+         WhenShown<PasswordDialog>(dialog => EnterPasswords(dialog, "k", null));
+         using (var form = new MainForm())
+         {
+            form.Show();
+            var tree = Field<MainTreeView>(form, "mainTreeView");
+            Assert.Equal(Path.GetFileNameWithoutExtension(kept), tree.Nodes.Cast<TreeNode>().Single().Text);
+            form.Close();
+         }
+         Assert.Empty(new ServicePluginSettings().OpenedFiles.Cast<string>().Where(f => f == closed));
+         NewHost().Dispose();
+      }
+
+      [Fact]
+      public void RecordsAreBrowsedCreatedRenamedRefreshedAndDeleted()
+      {
+         using (MainForm form = NewHost())
+         {
+            IPluginHost host = form;
+            EntityNode root = NewVault(form, DataTests.NewFileName(), "p");
+            EntityNode folder = NewChild(form, root, "Folder");
+            Assert.Equal("New Folder", folder.Text);
+            EntityNode second = NewChild(form, root, "Folder");
+            Assert.Equal("New Folder (2)", second.Text);
+
+            var rename = new PluginEditLabelEventArgs(folder, "Mail");
+            Call(Plugin(form), "HostPluginEditLabel", form, rename);
+            Assert.False(rename.CancelEdit);
+            EntityNode item = NewChild(form, folder, "Item");
+
+            host.SelectNode(folder);
+            MainListView list = Field<MainListView>(form, "mainListView");
+            Assert.Same(folder, list.DataSource);
+            Assert.Equal("New Item", list.Items[0].Text);
+            host.SelectNode(item);
+            Assert.IsType<GridView>(Field<SplitContainer>(form, "verticalSplitContainer").Panel2.Controls[1]);
+
+            folder.Client.CreateEntity(folder.Entity, "Item", "Added elsewhere", false);
+            RequestMenu(form, folder);
+            Call(Plugin(form), "RefreshToolStripMenuItemClick", null, EventArgs.Empty);
+            Assert.Equal(2, folder.Children.Count);
+
+            RequestMenu(form, second);
+            AnswerMessageBox(DialogResult.Yes);
+            Call(Plugin(form), "DeleteToolStripMenuItemClick", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Mail" }, root.Client.GetEntities(root.Entity).Select(e => e.Name));
+            Assert.Single(Field<MainTreeView>(form, "mainTreeView").Nodes[0].Nodes);
+            Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+         }
+      }
+
+      [Fact]
+      public void DragAndDropMovesRecordsButNotIntoTheirOwnSubtreeOrAnItem()
+      {
+         using (MainForm form = NewHost())
+         {
+            EntityNode root = NewVault(form, DataTests.NewFileName(), "p");
+            EntityNode folder = NewChild(form, root, "Folder");
+            EntityNode inner = NewChild(form, folder, "Folder");
+            EntityNode item = NewChild(form, root, "Item");
+            ServicePlugin plugin = Plugin(form);
+
+            Func<EntityNode, EntityNode, DragDropEffects> dragOver = (dragged, target) =>
+            {
+               var started = new PluginDragStartedEventArgs(MouseButtons.Left, dragged, new IPluginItem[] { dragged });
+               Call(plugin, "HostPluginDragStarted", form, started);
+               var over = new PluginDragOverEventArgs(started.Data, 1, started.AllowedEffects, DragDropEffects.Move, target);
+               Call(plugin, "HostPluginDragOver", form, over);
+               return over.Effect;
+            };
+            Assert.Equal(DragDropEffects.None, dragOver(folder, inner));
+            Assert.Equal(DragDropEffects.None, dragOver(inner, item));
+            Assert.Equal(DragDropEffects.Move, dragOver(item, inner));
+
+            var data = new DataObject(new List<EntityNode> { item });
+            Call(plugin, "HostPluginDragDrop", form, new PluginDragDropEventArgs(data, 1, DragDropEffects.Move, DragDropEffects.Move, inner));
+            Assert.Equal("New Item", root.Client.GetEntities(inner.Entity).Single().Name);
+            Assert.Same(inner, item.ParentEntityNode);
+            Call(plugin, "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+         }
+      }
+
+      [Fact]
+      public void GridAndTextViewsKeepWhatIsEnteredAndTheViewCanBeChanged()
+      {
+         using (MainForm form = NewHost())
+         {
+            EntityNode root = NewVault(form, DataTests.NewFileName(), "p");
+            EntityNode item = NewChild(form, root, "Item");
+
+            var grid = (GridView)item.View;
+            form.Controls.Add(grid);
+            grid.Rows.Add("Password", "secret");
+            grid.Rows.Add("User", "joe");
+            grid.SaveContext();
+            Assert.Equal("secret", item.Client.GetAttributeValue(item.Entity, AttributeSet.Context, "Password"));
+            var formatting = new DataGridViewCellFormattingEventArgs(1, 0, "secret", typeof(string), new DataGridViewCellStyle());
+            Call(grid, "OnCellFormatting", formatting);
+            Assert.Equal("••••••", formatting.Value);
+
+            RequestMenu(form, item);
+            Call(Plugin(form), "ViewTextToolStripMenuItemClick", null, EventArgs.Empty);
+            var text = (TextView)item.View;
+            text.Text = "first line\nsecond line";
+            text.WordWrap = true;
+            text.SaveContext();
+            text = (TextView)item.View;
+            Assert.Equal("first line\nsecond line", text.Text);
+            Assert.True(text.WordWrap);
+
+            text.Select(0, 5);
+            Call(text, "NewEntityToolStripMenuItemClick", null, EventArgs.Empty);
+            Entity split = root.Client.GetEntities(root.Entity).Single(e => e.Name == "New Item (2)");
+            Assert.Equal("first", root.Client.GetText(split));
+            Assert.Equal(" line\nsecond line", root.Client.GetText(item.Entity));
+
+            Call(Plugin(form), "ViewBothToolStripMenuItemClick", null, EventArgs.Empty);
+            Assert.IsType<EntityView>(item.View);
+            Call(Plugin(form), "ViewGridToolStripMenuItemClick", null, EventArgs.Empty);
+            Assert.IsType<GridView>(item.View);
+            RequestMenu(form, root);
+            Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+         }
+      }
+
+      [Fact]
+      public void ChangedPasswordIsTheOnlyOneThatOpensTheVault()
+      {
+         string fileName = DataTests.NewFileName();
+         using (MainForm form = NewHost())
+         {
+            EntityNode root = NewVault(form, fileName, "old");
+            RequestMenu(form, root);
+            WhenShown<PasswordDialog>(dialog =>
+            {
+               dialog.OldPassword = "old";
+               dialog.NewPassword = "new";
+               Field<TextBox>(dialog, "confirmTextBox").Text = "new";
+               Field<Button>(dialog, "okButton").PerformClick();
+            });
+            Call(Plugin(form), "ChangePasswordToolStripMenuItemClick", null, EventArgs.Empty);
+            Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
+         }
+         Assert.Throws<HandyVault.Data.SqlCe.HandyVaultSqlCeException>(() => HandyVaultClient.Open(fileName, "old"));
+         HandyVaultClient.Open(fileName, "new").Dispose();
+      }
+   }
+}
