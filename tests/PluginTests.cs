@@ -32,12 +32,12 @@ namespace HandyVault.Tests
          return form;
       }
 
-      private static T Field<T>(object owner, string name)
+      internal static T Field<T>(object owner, string name)
       {
          return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
       }
 
-      private static object Call(object owner, string name, params object[] arguments)
+      internal static object Call(object owner, string name, params object[] arguments)
       {
          MethodInfo method = owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
             .Single(m => m.Name == name && m.GetParameters().Length == arguments.Length
@@ -45,7 +45,7 @@ namespace HandyVault.Tests
          return method.Invoke(owner, arguments);
       }
 
-      private static ServicePlugin Plugin(MainForm form)
+      internal static ServicePlugin Plugin(MainForm form)
       {
          return Field<List<IHandyVaultPlugin>>(form, "plugins").OfType<ServicePlugin>().Single();
       }
@@ -90,19 +90,19 @@ namespace HandyVault.Tests
       }
 
       /// <summary>Makes a vault with File > New: the password is asked twice.</summary>
-      private static EntityNode NewVault(MainForm form, string fileName, string password)
+      internal static EntityNode NewVault(MainForm form, string fileName, string password)
       {
          WhenShown<PasswordDialog>(dialog => EnterPasswords(dialog, password, password));
          Call(Plugin(form), "NewFile", fileName);
          return (EntityNode)Field<MainTreeView>(form, "mainTreeView").Nodes.Cast<TreeNode>().Last().Tag;
       }
 
-      private static void RequestMenu(MainForm form, EntityNode node)
+      internal static void RequestMenu(MainForm form, EntityNode node)
       {
          Call(Plugin(form), "HostPluginContextMenuRequest", form, new PluginContextMenuEventArgs(PluginEventSource.TreeView, node, new IPluginItem[] { node }));
       }
 
-      private static EntityNode NewChild(MainForm form, EntityNode parent, string typeName)
+      internal static EntityNode NewChild(MainForm form, EntityNode parent, string typeName)
       {
          RequestMenu(form, parent);
          var item = new ToolStripMenuItem(typeName);
