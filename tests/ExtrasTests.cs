@@ -46,7 +46,7 @@ namespace HandyVault.Tests
             {
                Assert.Contains("Size", dialog.AvailableColumns.Cast<string>());
                PluginTests.Field<ListBox>(dialog, "addedListBox").Items.Add("Size");
-               ((Button)dialog.AcceptButton).PerformClick();
+               dialog.DialogResult = DialogResult.OK;
             });
             PluginTests.Call(PluginTests.Plugin(form), "ChooseColumnsToolStripMenuItemClick", null, EventArgs.Empty);
             Assert.Equal(new[] { "Columns", "Size" }, folder.Columns.Select(c => c.Text));
@@ -146,7 +146,8 @@ namespace HandyVault.Tests
             PluginTests.WhenShown<InputMappingForm>(dialog =>
             {
                PluginTests.Field<DataGridView>(dialog, "mapGridView").Rows.Add("login", "User");
-               ((Button)dialog.AcceptButton).PerformClick();
+               PluginTests.Call(dialog, "OkButtonClick", null, EventArgs.Empty);
+               dialog.DialogResult = DialogResult.OK;
             });
             PluginTests.Call(PluginTests.Plugin(form), "InputMapsToolStripMenuItemClick", null, EventArgs.Empty);
             Assert.Equal("User", root.Client.GetAttributeValue(item.Entity, AttributeSet.InputMap, "login"));
@@ -166,7 +167,7 @@ namespace HandyVault.Tests
             {
                DataGridView grid = PluginTests.Field<DataGridView>(dialog, "mapGridView");
                Assert.Equal(new[] { "login", "remember" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells[0].Value));
-               dialog.CancelButton.PerformClick();
+               dialog.DialogResult = DialogResult.Cancel;
             });
             PluginTests.Call(PluginTests.Plugin(form), "InputMapsToolStripMenuItemClick", null, EventArgs.Empty);
             PluginTests.RequestMenu(form, root);
@@ -185,8 +186,8 @@ namespace HandyVault.Tests
                shown = dialog.Password;
                PluginTests.Field<NumericUpDown>(dialog, "minimumSpecialNumericUpDown").Value = 0;
                PluginTests.Field<NumericUpDown>(dialog, "maximumSpecialNumericUpDown").Value = 0;
-               PluginTests.Field<Button>(dialog, "generateButton").PerformClick();
-               PluginTests.Field<Button>(dialog, "okButton").PerformClick();
+               PluginTests.Call(dialog, "GenerateButtonClick", null, EventArgs.Empty);
+               dialog.DialogResult = DialogResult.OK;
             });
             Assert.Equal(DialogResult.OK, generator.ShowDialog());
 

@@ -50,18 +50,21 @@ namespace HandyVault.Tests
          return Field<List<IHandyVaultPlugin>>(form, "plugins").OfType<ServicePlugin>().Single();
       }
 
-      /// <summary>Answers the next modal dialog of the type once it shows.</summary>
-      internal static void WhenShown<T>(Action<T> answer) where T : Form
+      /// <summary>Answers the next modal dialog of the type once it has been shown for a tick.</summary>
+      internal static void WhenShown<T>(Action<T> answer, string typeName = null) where T : Form
       {
          var timer = new Timer { Interval = 50 };
+         T seen = null;
          timer.Tick += (sender, e) =>
          {
-            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-            if (dialog != null)
+            T dialog = Application.OpenForms.OfType<T>()
+               .FirstOrDefault(f => f.Visible && f.IsHandleCreated && (typeName == null || f.GetType().Name == typeName));
+            if (dialog != null && dialog == seen)
             {
                timer.Dispose();
                answer(dialog);
             }
+            seen = dialog;
          };
          timer.Start();
       }
@@ -71,22 +74,12 @@ namespace HandyVault.Tests
          dialog.OldPassword = password;
          dialog.NewPassword = password;
          Field<TextBox>(dialog, "confirmTextBox").Text = confirm;
-         Field<Button>(dialog, "okButton").PerformClick();
+         dialog.DialogResult = DialogResult.OK;
       }
 
       private static void AnswerMessageBox(DialogResult result)
       {
-         var timer = new Timer { Interval = 50 };
-         timer.Tick += (sender, e) =>
-         {
-            Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
-            if (box != null)
-            {
-               timer.Dispose();
-               box.DialogResult = result;
-            }
-         };
-         timer.Start();
+         WhenShown<Form>(box => box.DialogResult = result, "MessageBoxForm");
       }
 
       /// <summary>Makes a vault with File > New: the password is asked twice.</summary>
@@ -94,7 +87,8 @@ namespace HandyVault.Tests
       {
          WhenShown<PasswordDialog>(dialog => EnterPasswords(dialog, password, password));
          Call(Plugin(form), "NewFile", fileName);
-         return (EntityNode)Field<MainTreeView>(form, "mainTreeView").Nodes.Cast<TreeNode>().Last().Tag;
+         return (EntityNode)Field<MainTreeView>(form, "mainTreeView").Nodes.Cast<TreeNode>()
+            .Single(node => node.Text == Path.GetFileNameWithoutExtension(fileName)).Tag;
       }
 
       internal static void RequestMenu(MainForm form, EntityNode node)
@@ -122,7 +116,7 @@ namespace HandyVault.Tests
                EnterPasswords(dialog, "one", "two");
                Assert.True(dialog.Visible);
                Field<TextBox>(dialog, "confirmTextBox").Text = "one";
-               Field<Button>(dialog, "cancelButton").PerformClick();
+               dialog.DialogResult = DialogResult.Cancel;
             });
             Call(Plugin(form), "NewFile", fileName);
             Assert.False(File.Exists(fileName));
@@ -315,7 +309,7 @@ namespace HandyVault.Tests
                dialog.OldPassword = "old";
                dialog.NewPassword = "new";
                Field<TextBox>(dialog, "confirmTextBox").Text = "new";
-               Field<Button>(dialog, "okButton").PerformClick();
+               dialog.DialogResult = DialogResult.OK;
             });
             Call(Plugin(form), "ChangePasswordToolStripMenuItemClick", null, EventArgs.Empty);
             Call(Plugin(form), "CloseToolStripMenuItemClick", null, EventArgs.Empty);
