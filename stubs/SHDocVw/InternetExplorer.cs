@@ -52,14 +52,6 @@ namespace SHDocVw
                 Console.WriteLine("input " + input.name + " = " + input.value);
             }
         }
-
-        public void Quit()
-        {
-            if (OnQuit != null)
-            {
-                OnQuit();
-            }
-        }
     }
 }
 
