@@ -77,9 +77,16 @@ namespace HandyVault.Tests
          dialog.DialogResult = DialogResult.OK;
       }
 
-      private static void AnswerMessageBox(DialogResult result)
+      /// <summary>Answers the next message box; the returned list then holds its text.</summary>
+      private static List<string> AnswerMessageBox(DialogResult result)
       {
-         WhenShown<Form>(box => box.DialogResult = result, "MessageBoxForm");
+         var shown = new List<string>();
+         WhenShown<Form>(box =>
+         {
+            shown.Add(Field<string>(box, "msgbox_text"));
+            box.DialogResult = result;
+         }, "MessageBoxForm");
+         return shown;
       }
 
       /// <summary>Makes a vault with File > New: the password is asked twice.</summary>
@@ -199,6 +206,12 @@ namespace HandyVault.Tests
             var rename = new PluginEditLabelEventArgs(folder, "Mail");
             Call(Plugin(form), "HostPluginEditLabel", form, rename);
             Assert.False(rename.CancelEdit);
+            rename = new PluginEditLabelEventArgs(second, "Mail");
+            List<string> shown = AnswerMessageBox(DialogResult.OK);
+            Call(Plugin(form), "HostPluginEditLabel", form, rename);
+            Assert.True(rename.CancelEdit);
+            Assert.Equal(new[] { "Mail", "New Folder (2)" }, root.Client.GetEntities(root.Entity).Select(e => e.Name).OrderBy(n => n));
+            Assert.Contains("Unable to save name", Assert.Single(shown));
             EntityNode item = NewChild(form, folder, "Item");
 
             host.SelectNode(folder);
@@ -245,10 +258,15 @@ namespace HandyVault.Tests
             Assert.Equal(DragDropEffects.None, dragOver(inner, item));
             Assert.Equal(DragDropEffects.Move, dragOver(item, inner));
 
-            var data = new DataObject(new List<EntityNode> { item });
+            EntityNode second = NewChild(form, root, "Item");
+            NewChild(form, inner, "Item");
+            var data = new DataObject(new List<EntityNode> { item, second });
+            List<string> shown = AnswerMessageBox(DialogResult.OK);
             Call(plugin, "HostPluginDragDrop", form, new PluginDragDropEventArgs(data, 1, DragDropEffects.Move, DragDropEffects.Move, inner));
-            Assert.Equal("New Item", root.Client.GetEntities(inner.Entity).Single().Name);
-            Assert.Same(inner, item.ParentEntityNode);
+            Assert.Equal(new[] { "New Item", "New Item (2)" }, root.Client.GetEntities(inner.Entity).Select(e => e.Name).OrderBy(n => n));
+            Assert.Same(inner, second.ParentEntityNode);
+            Assert.Same(root, item.ParentEntityNode);
+            Assert.Contains("1: Duplicate Items", Assert.Single(shown));
             Call(plugin, "CloseToolStripMenuItemClick", null, EventArgs.Empty);
          }
       }
