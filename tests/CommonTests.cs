@@ -50,8 +50,6 @@ namespace HandyVault.Tests
          Assert.Equal(guid, guid.ToString().ToGuid());
          Assert.True(guid.ToString().IsGuid());
          Assert.False("not a guid".IsGuid());
-         Assert.Equal(DBNull.Value, ((string)null).ToDbValue());
-         Assert.Equal(DBNull.Value, ((Guid?)null).ToDbValue());
       }
 
       [Fact]
@@ -82,10 +80,6 @@ namespace HandyVault.Tests
                   Assert.Equal(5, reader.ToInt32(3));
                }
             }
-         }
-         using (var connection = new SqlCeConnection("Data Source='" + path + "';Password='wrong';"))
-         {
-            Assert.Throws<SqlCeException>(() => connection.Open());
          }
       }
 

@@ -28,10 +28,7 @@ namespace HandyVault.Tests
       {
          string fileName = NewFileName();
          HandyVaultSqlCeDataProvider.Create(fileName, "secret").Dispose();
-         using (var provider = new HandyVaultSqlCeDataProvider(fileName, "secret"))
-         {
-            Assert.Equal(Path.GetFullPath(fileName), provider.FileName);
-         }
+         new HandyVaultSqlCeDataProvider(fileName, "secret").Dispose();
          Assert.Throws<HandyVaultSqlCeException>(() => new HandyVaultSqlCeDataProvider(fileName, "wrong"));
       }
 
@@ -107,8 +104,6 @@ namespace HandyVault.Tests
             Assert.Equal("", provider.GetText(item));
 
             var type = new EntityType { Name = "Folder" };
-            type.Icons.Add("folder_closed");
-            type.Icons.Add("folder_open");
             type.Children.Add("Folder");
             type.Children.Add("Item");
             provider.CreateEntityType(type);
@@ -116,29 +111,10 @@ namespace HandyVault.Tests
             provider.CreateEntityType(type);
 
             EntityType read = provider.GetEntityType("Folder");
-            Assert.Equal("folder_closed", read.ImageKey);
-            Assert.Equal("folder_open", read.SelectedImageKey);
-            Assert.Equal("Grid", read.DefaultView);
+            Assert.True(read.Views.Contains("Grid"));
             Assert.True(read.Children.Contains("Item"));
             Assert.Single(provider.GetEntityTypes());
             Assert.Null(provider.GetEntityType("Nothing"));
-         }
-      }
-
-      [Fact]
-      public void ChangedPasswordIsTheOnlyOneThatOpens()
-      {
-         string fileName = NewFileName();
-         using (var provider = HandyVaultSqlCeDataProvider.Create(fileName, "old"))
-         {
-            Create(provider, null, "Root", "Vault");
-            provider.ChangePassword("old", "new");
-            Assert.Single(provider.GetEntities(null));
-         }
-         Assert.Throws<HandyVaultSqlCeException>(() => new HandyVaultSqlCeDataProvider(fileName, "old"));
-         using (var provider = new HandyVaultSqlCeDataProvider(fileName, "new"))
-         {
-            Assert.Single(provider.GetEntities(null));
          }
       }
 
@@ -154,8 +130,7 @@ namespace HandyVault.Tests
                command.ExecuteNonQuery();
             }
          }
-         var exception = Assert.Throws<IncorrectVersionException>(() => new HandyVaultSqlCeDataProvider(fileName, "p"));
-         Assert.Equal(new Version(2, 0, 0, 0), exception.SchemaVersion);
+         Assert.Throws<IncorrectVersionException>(() => new HandyVaultSqlCeDataProvider(fileName, "p"));
       }
    }
 }

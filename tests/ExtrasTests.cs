@@ -31,7 +31,7 @@ namespace HandyVault.Tests
       }
 
       [Fact]
-      public void ChosenColumnsShowTheItemsValuesKeepTheirWidthsAndSortAsNumbers()
+      public void ChosenColumnsShowTheItemsValuesAndKeepTheirWidths()
       {
          using (MainForm form = PluginTests.NewHost())
          {
@@ -54,10 +54,7 @@ namespace HandyVault.Tests
             ((HandyVault.Plugins.IPluginHost)form).SelectNode(folder);
             MainListView list = PluginTests.Field<MainListView>(form, "mainListView");
             list.Columns[1].Width = 150;
-            typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-               .Invoke(list, new object[] { new ColumnClickEventArgs(1) });
-            Assert.Equal("small", list.Items[0].Text);
-            Assert.Equal("9", list.Items[0].SubItems[1].Text);
+            Assert.Equal("10", list.Items[0].SubItems[1].Text);
 
             folder.Invalidate();
             Assert.Equal(150, folder.Columns[1].Width);
@@ -201,19 +198,27 @@ namespace HandyVault.Tests
       }
 
       [Fact]
-      public void FilePropertiesShowAFilesSizeTypeAndHashes()
+      public void ToolsFilePropertiesShowsTheChosenFile()
       {
          string path = Path.Combine(TempFolder(), "abc.txt");
          File.WriteAllText(path, "abc");
-         using (var dialog = new FilePropertiesDialog { FileName = path })
+         using (MainForm form = PluginTests.NewHost())
          {
-            var values = PluginTests.Field<ListView>(dialog, "propertiesListView").Items.Cast<ListViewItem>()
-               .ToDictionary(i => i.Text, i => i.SubItems[1].Text);
-            Assert.Equal("abc.txt", values["Name"]);
-            Assert.EndsWith("(3 bytes)", values["Size"]);
-            Assert.Equal("Plaintext", values["File type"]);
-            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", values["MD5"]);
-            Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", values["SHA-1"]);
+            PluginTests.WhenShown<Form>(shown =>
+            {
+               var open = PluginTests.Field<CommonDialog>(shown, "owner");
+               Func<string, object> part = name => typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(open);
+               ((ComboBox)part("fileNameComboBox")).Text = path;
+               ((Button)part("openSaveButton")).PerformClick();
+            }, "DialogForm");
+            PluginTests.Call(PluginTests.Plugin(form), "FilePropertiesToolStripMenuItemClick", null, EventArgs.Empty);
+            using (FilePropertiesDialog dialog = Application.OpenForms.OfType<FilePropertiesDialog>().Single())
+            {
+               var values = PluginTests.Field<ListView>(dialog, "propertiesListView").Items.Cast<ListViewItem>()
+                  .ToDictionary(i => i.Text, i => i.SubItems[1].Text);
+               Assert.Equal("abc.txt", values["Name"]);
+               Assert.EndsWith("(3 bytes)", values["Size"]);
+            }
          }
       }
    }

@@ -101,38 +101,6 @@ namespace HandyVault.Tests
          Assert.Equal(0, sorter.Compare("9", "10"));
       }
 
-      private static MainListView FindList(Form form)
-      {
-         return (MainListView)typeof(MainForm).GetField("mainListView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-      }
-
-      [Fact]
-      public void MainFormShowsTheSelectedNodesViewOrTheList()
-      {
-         using (var form = PluginTests.NewHost())
-         {
-            IPluginHost host = form;
-            var view = new TextBox();
-            var withView = new FakeNode("With view") { View = view };
-            var withoutView = new FakeNode("Without view");
-            withoutView.ChildList.Add(new FakeRow("row"));
-            var changes = new List<IPluginTreeNode>();
-            host.PluginSelectionChanged += (sender, e) => changes.Add(e.Node);
-            host.AddNode(withView);
-            host.AddNode(withoutView);
-
-            host.SelectNode(withView);
-            Assert.Contains(withView, changes);
-            Assert.NotNull(view.Parent);
-            Assert.False(FindList(form).Visible);
-
-            host.SelectNode(withoutView);
-            Assert.Null(view.Parent);
-            Assert.True(FindList(form).Visible);
-            Assert.Same(withoutView, FindList(form).DataSource);
-         }
-      }
-
       [Fact]
       public void MainFormMergesThePluginsMenu()
       {
@@ -142,6 +110,53 @@ namespace HandyVault.Tests
             Assert.Equal(new[] { "&File", "&Tools", "&Help" }, items.Cast<ToolStripItem>().Select(i => i.Text));
             Assert.Equal(new[] { "&New...", "&Open...", "", "E&xit" },
                ((ToolStripMenuItem)items[0]).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+         }
+      }
+
+      [Fact]
+      public void HelpAboutShowsTheProductNameAndVersion()
+      {
+         using (var form = PluginTests.NewHost())
+         {
+            string shown = null;
+            PluginTests.WhenShown<Form>(box =>
+            {
+               shown = box.Controls.OfType<Label>().Single().Text;
+               box.DialogResult = DialogResult.OK;
+            }, "AboutBox");
+            PluginTests.Call(form, "AboutToolStripMenuItemClick", null, EventArgs.Empty);
+            Assembly program = typeof(MainForm).Assembly;
+            Assert.StartsWith(program.GetCustomAttribute<AssemblyProductAttribute>().Product + "\r\nVersion " + program.GetName().Version, shown);
+         }
+      }
+
+      /// <summary>Lets the window manager answer a change of the window's state.</summary>
+      private static void WaitFor(Func<bool> done)
+      {
+         for (int wait = 0; wait < 40 && !done(); wait++)
+         {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(50);
+         }
+      }
+
+      [Fact]
+      public void TrayMenuHidesTheWindowAndOpenRestoresIt()
+      {
+         using (var form = PluginTests.NewHost())
+         {
+            var hide = PluginTests.Field<ToolStripMenuItem>(form, "notifyIconHideToolStripMenuItem");
+            PluginTests.Call(form, "NotifyIconHideToolStripMenuItemClick", null, EventArgs.Empty);
+            WaitFor(() => !hide.Enabled);
+            Assert.Equal(FormWindowState.Minimized, form.WindowState);
+            Assert.False(form.Visible);
+            Assert.False(hide.Enabled);
+            PluginTests.Call(form, "NotifyIconOpenToolStripMenuItemClick", null, EventArgs.Empty);
+            // Under Mono the window is not shown yet: showing the minimised form raises SizeChanged
+            // while it is still minimised, and MainFormSizeChanged hides it again.
+            WaitFor(() => hide.Enabled);
+            Assert.Equal(FormWindowState.Normal, form.WindowState);
+            Assert.True(hide.Enabled);
          }
       }
 

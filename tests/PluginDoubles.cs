@@ -25,7 +25,7 @@ namespace HandyVault.Tests
       public IPluginTreeNode Parent { get; private set; }
       public string SelectedImageKey { get { return null; } }
       public string Text { get; set; }
-      public Control View { get; set; }
+      public Control View { get { return null; } }
 
       public void ColumnWidthChanged(int index, int width)
       {

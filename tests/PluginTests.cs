@@ -219,7 +219,12 @@ namespace HandyVault.Tests
             Assert.Same(folder, list.DataSource);
             Assert.Equal("New Item", list.Items[0].Text);
             host.SelectNode(item);
-            Assert.IsType<GridView>(Field<SplitContainer>(form, "verticalSplitContainer").Panel2.Controls[1]);
+            Control.ControlCollection shownViews = Field<SplitContainer>(form, "verticalSplitContainer").Panel2.Controls;
+            Assert.IsType<GridView>(shownViews[1]);
+            Assert.False(list.Visible);
+            host.SelectNode(folder);
+            Assert.True(list.Visible);
+            Assert.Single(shownViews);
 
             folder.Client.CreateEntity(folder.Entity, "Item", "Added elsewhere", false);
             RequestMenu(form, folder);

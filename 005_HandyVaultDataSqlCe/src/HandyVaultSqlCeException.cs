@@ -30,15 +30,6 @@ namespace HandyVault.Data.SqlCe
                   "The file has schema version {0} (database engine version {1}); this program reads schema version {2}.",
                   schemaVersion, sqlCeVersion, currentVersion), innerException)
       {
-         SqlCeVersion = sqlCeVersion;
-         CurrentVersion = currentVersion;
-         SchemaVersion = schemaVersion;
       }
-
-      public Version SqlCeVersion { get; private set; }
-
-      public Version CurrentVersion { get; private set; }
-
-      public Version SchemaVersion { get; private set; }
    }
 }
