@@ -272,6 +272,14 @@ namespace HandyVault.Tests
             Assert.Same(inner, second.ParentEntityNode);
             Assert.Same(root, item.ParentEntityNode);
             Assert.Contains("1: Duplicate Items", Assert.Single(shown));
+
+            // A folder whose children were never loaded reads the moved record from the file.
+            EntityNode unopened = root.GetChildNode(root.Client.CreateEntity(root.Entity, "Folder", "unopened", true));
+            form.RefreshNode(root);
+            Call(plugin, "HostPluginDragDrop", form, new PluginDragDropEventArgs(new DataObject(new List<EntityNode> { second }), 1, DragDropEffects.Move, DragDropEffects.Move, unopened));
+            Assert.Same(second, Assert.Single(unopened.Children));
+            var treeNode = (TreeNode)Call(Field<MainTreeView>(form, "mainTreeView"), "GetTreeNode", unopened, true);
+            Assert.Same(second, Assert.Single(treeNode.Nodes.Cast<TreeNode>()).Tag);
             Call(plugin, "CloseToolStripMenuItemClick", null, EventArgs.Empty);
          }
       }

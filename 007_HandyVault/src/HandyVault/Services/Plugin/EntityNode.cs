@@ -249,6 +249,8 @@ namespace HandyVault.Services.Plugin
 
         /// <summary>
         /// Only the in-memory tree is changed here. The stored parent of the entity is not updated.
+        /// Children of the new parent that are loaded only now may already hold the moved record,
+        /// so a node for the same entity is replaced by this one.
         /// </summary>
         public void MoveTo(EntityNode parentNode)
         {
@@ -256,6 +258,16 @@ namespace HandyVault.Services.Plugin
                 throw new ArgumentNullException("parentNode");
 
             ParentEntityNode.Children.Remove(this);
+            foreach (IPluginItem childObject in parentNode.Children)
+            {
+                EntityNode childNode = childObject as EntityNode;
+                if (childNode != null
+                    && childNode.Entity.EntityId == Entity.EntityId)
+                {
+                    parentNode.Children.Remove(childNode);
+                    break;
+                }
+            }
             parentNode.Children.Add(this);
             ParentEntityNode = parentNode;
         }
