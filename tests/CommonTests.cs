@@ -22,6 +22,9 @@ namespace HandyVault.Tests
             Assert.Equal(3, reader.FieldCount);
             Assert.Equal("Password", reader.GetName(1));
             Assert.Equal("a,\"b\"", reader["password"]);
+            var firstTwo = new object[2];
+            Assert.Equal(2, reader.GetValues(firstTwo));
+            Assert.Equal("mail", firstTwo[0]);
             Assert.True(reader.Read());
             Assert.Equal("123", reader.GetString(1));
             Assert.True(reader.IsDBNull(2));
@@ -133,6 +136,17 @@ namespace HandyVault.Tests
          Assert.Equal(0x12, buffer.ReadByte(0));
          Assert.Equal(0x12345678, buffer.ReadInt32());
          Assert.Equal("vault", buffer.ReadString());
+
+         int bytesUsed;
+         byte[] prefixed = { 0xFF, 0x00, 0x02, (byte)'a', (byte)'b' };
+         Assert.Equal(string.Empty, MemoryBuffer.ReadString(prefixed, 1, Encoding.ASCII, out bytesUsed));
+         Assert.Equal(1, bytesUsed);
+         Assert.Equal("ab", MemoryBuffer.ReadString(prefixed, 2, Encoding.ASCII, out bytesUsed));
+         Assert.Equal(3, bytesUsed);
+         var region = new MemoryBuffer(new byte[] { 0x03, (byte)'a', (byte)'b', (byte)'c' }, 0, 3);
+         Assert.Throws<InvalidOperationException>(() => region.ReadString(0));
+         Assert.Throws<ArgumentOutOfRangeException>(() => MemoryBuffer.Write("abc", new byte[8], 0, 2, Encoding.ASCII));
+         Assert.Throws<ArgumentOutOfRangeException>(() => MemoryBuffer.Write(new string('a', 200), new byte[150], 0, Encoding.ASCII));
       }
 
       [Fact]

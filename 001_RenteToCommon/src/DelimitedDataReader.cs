@@ -178,8 +178,8 @@ namespace RenteTo.Common
         /// <returns>The actual number of bytes read.</returns>
         public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
         {
-            byte[] bytes = Encoding.ASCII.GetBytes(rowdata[ordinal]);
-            return Encoding.ASCII.GetChars(bytes, (int)dataOffset, length, buffer, bufferOffset);
+            rowdata[ordinal].CopyTo((int)dataOffset, buffer, bufferOffset, length);
+            return length;
         }
         /// <summary>
         /// Gets the data type of the specified column.
@@ -340,8 +340,9 @@ namespace RenteTo.Common
         public override int GetValues(object[] values)
         {
             string[] strings = rowdata.ToArray();
-            Array.Copy(strings, values, strings.Length);
-            return strings.Length;
+            int count = Math.Min(strings.Length, values.Length);
+            Array.Copy(strings, values, count);
+            return count;
         }
         /// <summary>
         /// Gets a value indicating whether the column contains non-existent or missing values.

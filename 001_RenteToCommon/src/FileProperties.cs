@@ -58,13 +58,15 @@ namespace RenteTo.Common
       {
          // Read content type
          string result = "application/octet-stream";
-         var rk = Registry.ClassesRoot.OpenSubKey(ext);
-         if (rk != null)
+         using (var rk = Registry.ClassesRoot.OpenSubKey(ext))
          {
-            string cType = (string) rk.GetValue("Content Type");
-            if (cType != null)
+            if (rk != null)
             {
-               result = cType;
+               string cType = (string) rk.GetValue("Content Type");
+               if (cType != null)
+               {
+                  result = cType;
+               }
             }
          }
          return result;

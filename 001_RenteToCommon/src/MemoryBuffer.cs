@@ -820,7 +820,8 @@ namespace RenteTo.Common
         ///		The encoding used for encoding and decoding character data read and written.
         /// </param>
         /// <param name="bytesUsed">
-        ///		An out parameter that will contain the number of bytes used for the string length.
+        ///		An out parameter that will contain the number of bytes used for the string and its
+        ///		length prefix.
         /// </param>
         /// <returns>
         ///		A string read from the buffer located at the specified index in the specified
@@ -858,6 +859,7 @@ namespace RenteTo.Common
             // integer as a prefix to the string.
             Int32 value = 0;
             Int32 shift = 0;
+            Int32 origin = index;
             bytesUsed = 0;
             Byte b;
             do
@@ -891,7 +893,7 @@ namespace RenteTo.Common
             {
                 // A zero-length prefix returns an empty string without checking the rest of the
                 // buffer.
-                bytesUsed = value;
+                bytesUsed = index - origin;
                 return String.Empty;
             }
 
@@ -905,7 +907,7 @@ namespace RenteTo.Common
 
             // Obtain the number of bytes used for the string and decode the string using the
             // specified encoding.
-            bytesUsed = index + value;
+            bytesUsed = index - origin + value;
             // The region is decoded whole; bytes that the encoding cannot map become its
             // replacement characters rather than an error.
             return encoding.GetString(buffer, index, value);
@@ -1496,8 +1498,14 @@ namespace RenteTo.Common
             // characters in UTF-16 take four bytes, so all space checks use this value.
             Int32 totalByteLength = encoding.GetByteCount(value);
 
-            // Check the length of the string is not out of the bounds of the buffer.
-            if (index > buffer.Length - totalByteLength)
+            // Check that the string fits in count bytes.
+            if (totalByteLength > count)
+            {
+                throw new ArgumentOutOfRangeException("value", "The string is too large for the specified count.");
+            }
+
+            // Check the count bytes of the string are not out of the bounds of the buffer.
+            if (index > buffer.Length - count)
             {
                 throw new ArgumentException("Index and count were out of bounds for the array or data length " +
                     "was greater than the number of bytes from index to the end of the array.");
@@ -1511,7 +1519,7 @@ namespace RenteTo.Common
             if (totalByteLength < count)
             {
                 // Only the tail between the encoded bytes and count is cleared. When the encoded
-                // string is exactly count bytes, or longer, nothing is cleared.
+                // string is exactly count bytes, nothing is cleared.
                 Array.Clear(buffer, index + totalByteLength, count - totalByteLength);
             }
         }
@@ -1592,9 +1600,9 @@ namespace RenteTo.Common
                 checkLength = checkLength >> 7;
             }
 
-            // Verify there is room for to encode the length in the bytes and encode the remainder
-            // of the treated byte length.
-            if (index > buffer.Length - checkLength - 1)
+            // Verify there is room for the last byte of the length and for the string bytes, and
+            // encode the remainder of the treated byte length.
+            if (index > buffer.Length - totalByteLength - 1)
             {
                 throw new ArgumentOutOfRangeException("index", "Index was out of bounds for the array or data length was greater " +
                     "than the number of bytes from index to the end of the array.");
@@ -2838,7 +2846,7 @@ namespace RenteTo.Common
             }
 
             // Check that there is a buffer to read from.
-            if (this.length - index < stringLength)
+            if (this.length - index - bytesUsed < stringLength)
             {
                 throw new InvalidOperationException("Index was outside the bounds of the array.");
             }

@@ -51,7 +51,12 @@ namespace RenteTo.Common
             memoryStream = new MemoryStream(value);
             cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
             var result = new byte[value.Length];
-            int length = cryptoStream.Read(result, 0, result.Length);
+            int length = 0;
+            int read;
+            while ((read = cryptoStream.Read(result, length, result.Length - length)) > 0)
+            {
+               length += read;
+            }
 
             // Trim buffer padding
             if (length == value.Length)

@@ -30,8 +30,10 @@ namespace RenteTo.Common.Logging
          get
          {
             string registryPath = @"SYSTEM\CurrentControlSet\Services\EventLog\" + EventLogName + '\\' + EventLogSource;
-            var registryKey = Registry.LocalMachine.OpenSubKey(registryPath, false);
-            return registryKey != null;
+            using (var registryKey = Registry.LocalMachine.OpenSubKey(registryPath, false))
+            {
+               return registryKey != null;
+            }
          }
       }
 

@@ -25,7 +25,7 @@ namespace RenteTo.Common.Logging
             dataDir = Path.Combine(dataDir, productAssembly.Company, productAssembly.Name);
          }
 
-         string fileName = string.Format(CultureInfo.InvariantCulture, "{0}_{1:yyyyMMdd_hhmmss}.log", Path.GetFileNameWithoutExtension(productAssembly.Assembly.Location), DateTime.Now);
+         string fileName = string.Format(CultureInfo.InvariantCulture, "{0}_{1:yyyyMMdd_HHmmss}.log", Path.GetFileNameWithoutExtension(productAssembly.Assembly.Location), DateTime.Now);
          string logDir = Path.Combine(dataDir, "Logs");
          FileName = Path.Combine(logDir, fileName);
 
@@ -46,10 +46,10 @@ namespace RenteTo.Common.Logging
          {
             if (writer.BaseStream.Position == 0)
             {
-               writer.WriteLine(DateTime.UtcNow.ToString("yyyy-MM-dd hh:mm:ss", CultureInfo.InvariantCulture) + " " + ProductAssembly.ProductFullName);
-               writer.WriteLine(DateTime.UtcNow.ToString("yyyy-MM-dd hh:mm:ss", CultureInfo.InvariantCulture) + " " + ProductAssembly.Assembly.FullName);
+               writer.WriteLine(DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " " + ProductAssembly.ProductFullName);
+               writer.WriteLine(DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " " + ProductAssembly.Assembly.FullName);
             }
-            writer.WriteLine(DateTime.UtcNow.ToString("yyyy-MM-dd hh:mm:ss", CultureInfo.CurrentCulture) + " " + message.Text);
+            writer.WriteLine(DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture) + " " + message.Text);
             if (message.Exception != null)
             {
                writer.WriteLine("--------------------------------------------------------------------------------");

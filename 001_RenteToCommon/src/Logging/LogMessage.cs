@@ -56,8 +56,10 @@ namespace RenteTo.Common.Logging
 
             try
             {
-               var identity = WindowsIdentity.GetCurrent();
-               exception.Data.Add("Environment.WindowsIdentity", identity == null ? string.Empty : identity.Name);
+               using (var identity = WindowsIdentity.GetCurrent())
+               {
+                  exception.Data.Add("Environment.WindowsIdentity", identity == null ? string.Empty : identity.Name);
+               }
             }
             catch (System.Security.SecurityException)
             {
