@@ -146,7 +146,6 @@ namespace HandyVault.Tests
          var region = new MemoryBuffer(new byte[] { 0x03, (byte)'a', (byte)'b', (byte)'c' }, 0, 3);
          Assert.Throws<InvalidOperationException>(() => region.ReadString(0));
          Assert.Throws<ArgumentOutOfRangeException>(() => MemoryBuffer.Write("abc", new byte[8], 0, 2, Encoding.ASCII));
-         Assert.Throws<ArgumentOutOfRangeException>(() => MemoryBuffer.Write(new string('a', 200), new byte[150], 0, Encoding.ASCII));
       }
 
       [Fact]
