@@ -127,7 +127,8 @@ namespace RenteTo.Common.Media.Id3
                 throw new ArgumentNullException("reader");
             }
 
-            if (reader.RemainingBytes < 10)
+            // Version 2.2 frame headers have no flags and take six bytes.
+            if (reader.RemainingBytes < (version >= 3 ? 10 : 6))
             {
                 throw new Id3v2Exception(
                     "The ID3v2 tag frame header length is invalid.");

@@ -110,7 +110,7 @@ namespace RenteTo.Common.Media.Id3
 
                 if (buffer[position + i] == 0)
                 {
-                    if (single || isNull)
+                    if (single || (isNull && i % 2 == 1))
                     {
                         return i + 1;
                     }
@@ -154,7 +154,7 @@ namespace RenteTo.Common.Media.Id3
             compressedLength -= 4;
 
             this.FillBuffer(compressedLength);
-            int remainingLength = (length - compressedLength);
+            int remainingLength = (length - position - compressedLength);
 
             byte[] decompressed;
             MemoryStream compressed = null;
@@ -500,12 +500,12 @@ namespace RenteTo.Common.Media.Id3
         {
             bool sync = true;
 
+            this.FillBuffer(count);
+
             int source = position;
             int destination = position;
 
-            this.FillBuffer(count);
-
-            while (source < count)
+            while (source < position + count)
             {
                 byte value = buffer[source++];
 
