@@ -35,6 +35,18 @@ namespace HandyVault.Tests
             Assert.Equal("Renamed", tree.Nodes[0].Text);
             Assert.Single(tree.Nodes[0].Nodes);
 
+            PluginContextMenuEventArgs menuRequest = null;
+            tree.PluginContextMenuRequest += (sender, e) => menuRequest = e;
+            Rectangle bounds = tree.Nodes[0].Bounds;
+            Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2, 0));
+            Assert.Equal(new IPluginItem[] { root }, menuRequest.Items);
+
+            Point nearTop = tree.PointToScreen(new Point(5, 20));
+            Raise(tree, "OnDragOver", new DragEventArgs(new DataObject(), 0, nearTop.X, nearTop.Y, DragDropEffects.Move, DragDropEffects.None));
+            Assert.True(PluginTests.Field<Timer>(tree, "scrollbarTimer").Enabled);
+            Raise(tree, "OnDragLeave", EventArgs.Empty);
+            Assert.False(PluginTests.Field<Timer>(tree, "scrollbarTimer").Enabled);
+
             tree.SelectNode(folder);
             Assert.Same(folder, tree.SelectedPluginNode);
             Assert.Same(folder, selected);
@@ -76,8 +88,13 @@ namespace HandyVault.Tests
 
       private static void ClickColumn(ListView list, int column)
       {
-         typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(list, new object[] { new ColumnClickEventArgs(column) });
+         Raise(list, "OnColumnClick", new ColumnClickEventArgs(column));
+      }
+
+      private static void Raise(Control control, string method, EventArgs e)
+      {
+         control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null)
+            .Invoke(control, new object[] { e });
       }
 
       [Fact]
@@ -85,6 +102,7 @@ namespace HandyVault.Tests
       {
          var sorter = new PluginSorter();
          Assert.True(sorter.Compare("9", "10") < 0);
+         Assert.True(sorter.Compare("9", "1a") < 0);
          Assert.True(sorter.Compare(new DateTime(2020, 1, 2).ToString(), new DateTime(2019, 5, 6).ToString()) > 0);
          Assert.True(sorter.Compare("10.0.0.2", "9.0.0.1") > 0);
          Assert.Equal(0, sorter.Compare("abc", "ABC"));
@@ -105,6 +123,7 @@ namespace HandyVault.Tests
       {
          using (var form = PluginTests.NewHost())
          {
+            PluginTests.Call(form, "LoadPlugins", typeof(AbstractPlugin).Assembly.Location);
             ToolStripItemCollection items = form.MainMenuStrip.Items;
             Assert.Equal(new[] { "&File", "&Tools", "&Help" }, items.Cast<ToolStripItem>().Select(i => i.Text));
             Assert.Equal(new[] { "&New...", "&Open...", "", "E&xit" },

@@ -42,4 +42,9 @@ namespace HandyVault.Tests
       public IList<PluginCell> Cells { get; private set; }
       public string ImageKey { get { return null; } }
    }
+
+   /// <summary>A plugin class that the host must not try to create.</summary>
+   public abstract class AbstractPlugin : HandyVault.Services.Plugin.ServicePlugin
+   {
+   }
 }

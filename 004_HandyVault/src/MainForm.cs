@@ -243,11 +243,11 @@ namespace HandyVault
 			if (pluginAssembly==null)
 				return;
 			Type pluginInterfaceType=typeof(IHandyVaultPlugin);
-			// Every non-interface type implementing IHandyVaultPlugin is created once, so one
+			// Every concrete class implementing IHandyVaultPlugin is created once, so one
 			// assembly may supply several plugins. Activator.CreateInstance requires a public
 			// parameterless constructor.
 			foreach (Type type in pluginAssembly.GetTypes())
-				if (type.IsClass && pluginInterfaceType.IsAssignableFrom(type))
+				if (type.IsClass && !type.IsAbstract && pluginInterfaceType.IsAssignableFrom(type))
 					plugins.Add((IHandyVaultPlugin)Activator.CreateInstance(type));
 		}
 

@@ -154,6 +154,8 @@ namespace HandyVault
             {
                 this.dataSource.ColumnWidthChanged(e.ColumnIndex, this.Columns[e.ColumnIndex].Width);
             }
+
+            base.OnColumnWidthChanged(e);
         }
 
         protected override void OnDragDrop(DragEventArgs e)

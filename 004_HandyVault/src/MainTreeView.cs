@@ -303,6 +303,14 @@ namespace HandyVault
             base.OnDragOver(e);
         }
 
+        protected override void OnDragLeave(EventArgs e)
+        {
+            // A drag that leaves the tree, or is cancelled over it, no longer scrolls it.
+            scrollbarTimer.Enabled = false;
+
+            base.OnDragLeave(e);
+        }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
             if (e == null)
@@ -319,7 +327,7 @@ namespace HandyVault
 
             if (e.Button.HasFlag(MouseButtons.Right))
             {
-                var eventArgs = new PluginContextMenuEventArgs(PluginEventSource.TreeView, destinationPluginNode, new[] { dragItem });
+                var eventArgs = new PluginContextMenuEventArgs(PluginEventSource.TreeView, destinationPluginNode, new IPluginItem[] { destinationPluginNode });
                 OnPluginContextMenuRequest(eventArgs);
                 ContextMenuStrip = eventArgs.ContextMenuStrip;
             }

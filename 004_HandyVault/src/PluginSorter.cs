@@ -365,26 +365,45 @@ namespace HandyVault
             decimal numX;
             decimal numY;
             // Both strings must parse for the numeric rule to apply, so "10" and "9" compare as
-            // numbers, while "10" and "abc" fall through to text. Numbers are tried before dates,
-            // so a string that parses as both is compared as a number. Parsing uses the current
-            // culture.
-            if (decimal.TryParse(x, out numX) && decimal.TryParse(y, out numY))
+            // numbers. A number sorts before a string that is not one, so "10", "9" and "1a"
+            // order the same whichever pair is compared; dates and then addresses follow the same
+            // rule. Numbers are tried before dates, so a string that parses as both is compared as
+            // a number. Parsing uses the current culture.
+            bool isNumX = decimal.TryParse(x, out numX);
+            bool isNumY = decimal.TryParse(y, out numY);
+            if (isNumX && isNumY)
             {
                 return Compare(numX, numY);
+            }
+            if (isNumX != isNumY)
+            {
+                return SortDirection(isNumX ? -1 : 1);
             }
 
             DateTime dateX;
             DateTime dateY;
-            if (DateTime.TryParse(x, out dateX) && DateTime.TryParse(y, out dateY))
+            bool isDateX = DateTime.TryParse(x, out dateX);
+            bool isDateY = DateTime.TryParse(y, out dateY);
+            if (isDateX && isDateY)
             {
                 return Compare(dateX, dateY);
+            }
+            if (isDateX != isDateY)
+            {
+                return SortDirection(isDateX ? -1 : 1);
             }
 
             IPAddress ipX;
             IPAddress ipY;
-            if (IPAddress.TryParse(x, out ipX) && IPAddress.TryParse(y, out ipY))
+            bool isIpX = IPAddress.TryParse(x, out ipX);
+            bool isIpY = IPAddress.TryParse(y, out ipY);
+            if (isIpX && isIpY)
             {
                 return Compare(ipX, ipY);
+            }
+            if (isIpX != isIpY)
+            {
+                return SortDirection(isIpX ? -1 : 1);
             }
 
             // This is the last resort. It is culture-aware and case-insensitive, so "abc" and
