@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -92,8 +93,9 @@ namespace HandyVault.Tests
 
             var accountsNode = new EntityNode(PluginTests.Plugin(form), form, root.Client, root, accounts);
             string csv = Path.Combine(TempFolder(), "out.csv");
+            root.Client.SetAttributeValue(mail, AttributeSet.Context, "Site", "mail\nexample");
             CallStatic(typeof(CsvFileIntegration), "ExportCsvFile", accountsNode, csv);
-            Assert.Equal(new[] { "Name,Password,Site", "Mail,\"a,\"\"b\"\"\",mail.example", "Row 2,123,bank.example" }, File.ReadAllLines(csv));
+            Assert.Equal(new[] { "Name,Password,Site", "Mail,\"a,\"\"b\"\"\",\"mail", "example\"", "Row 2,123,bank.example" }, File.ReadAllLines(csv));
 
             string xml = Path.Combine(TempFolder(), "out.xml");
             root.Client.SetAttributeValue(mail, AttributeSet.InputMap, "login", "Site");
@@ -178,17 +180,31 @@ namespace HandyVault.Tests
          using (var generator = new PasswordGenerator())
          {
             string shown = null;
+            string withoutUpper = null;
+            var lengths = new List<int>();
             PluginTests.WhenShown<PasswordGenerator>(dialog =>
             {
                shown = dialog.Password;
                PluginTests.Field<NumericUpDown>(dialog, "minimumSpecialNumericUpDown").Value = 0;
                PluginTests.Field<NumericUpDown>(dialog, "maximumSpecialNumericUpDown").Value = 0;
+               PluginTests.Field<NumericUpDown>(dialog, "maximumPasswordNumericUpDown").Value = 11;
+               for (int i = 0; i < 40; i++)
+               {
+                  PluginTests.Call(dialog, "GenerateButtonClick", null, EventArgs.Empty);
+                  lengths.Add(dialog.Password.Length);
+               }
+               PluginTests.Field<TextBox>(dialog, "upperTextBox").Text = string.Empty;
+               PluginTests.Call(dialog, "GenerateButtonClick", null, EventArgs.Empty);
+               withoutUpper = dialog.Password;
+               PluginTests.Field<TextBox>(dialog, "upperTextBox").Text = "ABC";
                PluginTests.Call(dialog, "GenerateButtonClick", null, EventArgs.Empty);
                dialog.DialogResult = DialogResult.OK;
             });
             Assert.Equal(DialogResult.OK, generator.ShowDialog());
 
-            Assert.InRange(shown.Length, 10, 11);
+            Assert.InRange(shown.Length, 10, 12);
+            Assert.Contains(11, lengths);
+            Assert.Matches("^[a-z0-9]{4,}$", withoutUpper);
             Assert.True(Regex.Matches(shown, "[A-Z]").Count >= 2);
             Assert.True(Regex.Matches(shown, "[a-z]").Count >= 2);
             Assert.True(Regex.Matches(shown, "[0-9]").Count >= 2);

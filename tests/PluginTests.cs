@@ -275,9 +275,12 @@ namespace HandyVault.Tests
 
             // A folder whose children were never loaded reads the moved record from the file.
             EntityNode unopened = root.GetChildNode(root.Client.CreateEntity(root.Entity, "Folder", "unopened", true));
+            root.Client.SetAttributeValue(unopened.Entity, AttributeSet.Layout, "ListColumns", "Password");
             form.RefreshNode(root);
+            Assert.Single(second.Cells);
             Call(plugin, "HostPluginDragDrop", form, new PluginDragDropEventArgs(new DataObject(new List<EntityNode> { second }), 1, DragDropEffects.Move, DragDropEffects.Move, unopened));
             Assert.Same(second, Assert.Single(unopened.Children));
+            Assert.Equal(2, second.Cells.Count);
             var treeNode = (TreeNode)Call(Field<MainTreeView>(form, "mainTreeView"), "GetTreeNode", unopened, true);
             Assert.Same(second, Assert.Single(treeNode.Nodes.Cast<TreeNode>()).Tag);
             Call(plugin, "CloseToolStripMenuItemClick", null, EventArgs.Empty);
@@ -301,6 +304,8 @@ namespace HandyVault.Tests
             var formatting = new DataGridViewCellFormattingEventArgs(1, 0, "secret", typeof(string), new DataGridViewCellStyle());
             Call(grid, "OnCellFormatting", formatting);
             Assert.Equal("••••••", formatting.Value);
+            grid.ClearSelection();
+            grid.Copy();
 
             RequestMenu(form, item);
             Call(Plugin(form), "ViewTextToolStripMenuItemClick", null, EventArgs.Empty);

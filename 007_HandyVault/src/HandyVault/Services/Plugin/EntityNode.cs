@@ -250,7 +250,8 @@ namespace HandyVault.Services.Plugin
         /// <summary>
         /// Only the in-memory tree is changed here. The stored parent of the entity is not updated.
         /// Children of the new parent that are loaded only now may already hold the moved record,
-        /// so a node for the same entity is replaced by this one.
+        /// so a node for the same entity is replaced by this one. The cells are read again, since
+        /// they follow the new parent's columns.
         /// </summary>
         public void MoveTo(EntityNode parentNode)
         {
@@ -270,6 +271,7 @@ namespace HandyVault.Services.Plugin
             }
             parentNode.Children.Add(this);
             ParentEntityNode = parentNode;
+            cells = null;
         }
     }
 }

@@ -50,9 +50,11 @@ public sealed class GridView : DataGridView
 
     public EntityNode EntityNode { get; private set; }
 
+    private static readonly System.Drawing.Font MaskFont = new System.Drawing.Font("Verdana", 9.75f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)0);
+
     /// <summary>
     /// Copies the selected cells as tab-separated columns with one line per row; rows with no
-    /// selected cell are skipped.
+    /// selected cell are skipped. With no text to copy the clipboard is left as it is.
     /// </summary>
     public void Copy()
     {
@@ -84,7 +86,8 @@ public sealed class GridView : DataGridView
             }
         }
 
-        Clipboard.SetText(all.ToString(), TextDataFormat.UnicodeText);
+        if (all.Length > 0)
+            Clipboard.SetText(all.ToString(), TextDataFormat.UnicodeText);
     }
 
     /// <summary>
@@ -196,7 +199,7 @@ public sealed class GridView : DataGridView
                 if (!valueCell.IsInEditMode && value.Length > 0)
                 {
                     e.Value = String.Empty.PadRight(value.Length, '•');
-                    e.CellStyle.Font = new System.Drawing.Font("Verdana", 9.75f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)0);
+                    e.CellStyle.Font = MaskFont;
                     e.FormattingApplied = true;
                 }
         }

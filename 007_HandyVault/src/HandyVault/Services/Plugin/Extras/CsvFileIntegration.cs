@@ -159,14 +159,14 @@ namespace HandyVault.Services.Plugin.Extras
         #region Helpers
 
         /// <summary>
-        /// Only values containing a quote or comma are wrapped, with inner quotes doubled: a"b
-        /// becomes "a""b". Null is written as an empty field.
+        /// Only values containing a quote, comma or line break are wrapped, with inner quotes
+        /// doubled: a"b becomes "a""b". Null is written as an empty field.
         /// </summary>
         private static string Quoted(string value)
         {
             if (value == null)
                 return String.Empty;
-            if (value.Contains("\"") || value.Contains(","))
+            if (value.IndexOfAny(new[] { '"', ',', '\r', '\n' }) >= 0)
                 return "\"" + value.Replace("\"", "\"\"") + "\"";
             return value;
         }

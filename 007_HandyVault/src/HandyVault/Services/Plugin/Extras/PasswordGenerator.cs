@@ -60,40 +60,40 @@ namespace HandyVault.Services.Plugin.Extras
 			var random = new SecureRandom();
 			var password = new StringBuilder();
 			int index;
-			for (var minimum = 0; minimum < minimumUpperNumericUpDown.Value; minimum++)
+			for (var minimum = 0; minimum < minimumUpperNumericUpDown.Value && upperTextBox.Text.Length > 0; minimum++)
 			{
 				index = random.Next(upperTextBox.Text.Length);
 				password.Append(upperTextBox.Text.Substring(index, 1));
 			}
-			for (var minimum = 0; minimum < minimumLowerNumericUpDown.Value; minimum++)
+			for (var minimum = 0; minimum < minimumLowerNumericUpDown.Value && lowerTextBox.Text.Length > 0; minimum++)
 			{
 				index = random.Next(lowerTextBox.Text.Length);
 				password.Append(lowerTextBox.Text.Substring(index, 1));
 			}
-			for (var minimum = 0; minimum < minimumNumbersNumericUpDown.Value; minimum++)
+			for (var minimum = 0; minimum < minimumNumbersNumericUpDown.Value && numbersTextBox.Text.Length > 0; minimum++)
 			{
 				index = random.Next(numbersTextBox.Text.Length);
 				password.Append(numbersTextBox.Text.Substring(index, 1));
 			}
-			for (var minimum = 0; minimum < minimumSpecialNumericUpDown.Value; minimum++)
+			for (var minimum = 0; minimum < minimumSpecialNumericUpDown.Value && specialTextBox.Text.Length > 0; minimum++)
 			{
 				index = random.Next(specialTextBox.Text.Length);
 				password.Append(specialTextBox.Text.Substring(index, 1));
 			}
 			// Allowance left for each set after its minimum is placed; with the defaults this is 6
-			// - 2 = 4 for upper case.
-			var maximumUpper = (int)(maximumUpperNumericUpDown.Value - minimumUpperNumericUpDown.Value);
-			var maximumLower = (int)(maximumLowerNumericUpDown.Value - minimumLowerNumericUpDown.Value);
-			var maximumNumbers = (int)(maximumNumbersNumericUpDown.Value - minimumNumbersNumericUpDown.Value);
-			var maximumSpecial = (int)(maximumSpecialNumericUpDown.Value - minimumSpecialNumericUpDown.Value);
-			// Next excludes its bound, so the target length runs from the minimum to one below the
-			// maximum; with the defaults 10 and 12 it is 10 or 11.
+			// - 2 = 4 for upper case. A set whose characters were cleared adds none.
+			var maximumUpper = upperTextBox.Text.Length == 0 ? 0 : (int)(maximumUpperNumericUpDown.Value - minimumUpperNumericUpDown.Value);
+			var maximumLower = lowerTextBox.Text.Length == 0 ? 0 : (int)(maximumLowerNumericUpDown.Value - minimumLowerNumericUpDown.Value);
+			var maximumNumbers = numbersTextBox.Text.Length == 0 ? 0 : (int)(maximumNumbersNumericUpDown.Value - minimumNumbersNumericUpDown.Value);
+			var maximumSpecial = specialTextBox.Text.Length == 0 ? 0 : (int)(maximumSpecialNumericUpDown.Value - minimumSpecialNumericUpDown.Value);
+			// Next excludes its bound, so one is added for the target length to run from the minimum
+			// to the maximum; with the defaults 10 and 12 it is 10, 11 or 12.
 			var maximum = (int)minimumPasswordNumericUpDown.Value +
-				random.Next((int)(maximumPasswordNumericUpDown.Value - minimumPasswordNumericUpDown.Value));
-			// A draw that lands on a used-up set adds nothing and the loop draws again. It ends
-			// because SetMaximum keeps the length bounds at or below the sum of the per-set
-			// maxima.
-			while (password.Length < maximum)
+				random.Next((int)(maximumPasswordNumericUpDown.Value - minimumPasswordNumericUpDown.Value) + 1);
+			// A draw that lands on a used-up set adds nothing and the loop draws again. SetMaximum
+			// keeps the length bounds at or below the sum of the per-set maxima, and the loop also
+			// ends once every allowance is used, which a cleared set can make happen first.
+			while (password.Length < maximum && maximumUpper + maximumLower + maximumNumbers + maximumSpecial > 0)
 			{
 				switch (random.Next(4))
 				{
@@ -254,8 +254,9 @@ namespace HandyVault.Services.Plugin.Extras
 			maximumSpecialNumericUpDown.Value = 2;
 			minimumPasswordNumericUpDown.Value = 10;
 			maximumPasswordNumericUpDown.Value = 12;
-			// Fills the password box as soon as the dialog opens.
-			generateButton.PerformClick();
+			// Fills the password box as soon as the dialog opens. The handler is called directly,
+			// since PerformClick does nothing before the button can be selected.
+			GenerateButtonClick(generateButton, EventArgs.Empty);
 		}
 
 		private void PasswordMaxValueChanged(object sender, EventArgs e)
