@@ -339,6 +339,8 @@ namespace HandyVault.Tests
          using (MainForm form = NewHost())
          {
             EntityNode root = NewVault(form, fileName, "old");
+            Assert.Throws<HandyVault.Data.SqlCe.HandyVaultSqlCeException>(() => root.Client.ChangePassword("wrong", "new"));
+            root.Client.CreateEntity(root.Entity, "Folder", "kept", true);
             RequestMenu(form, root);
             WhenShown<PasswordDialog>(dialog =>
             {

@@ -169,7 +169,7 @@ namespace HandyVault.Data.SqlCe
                // whose schema version differs from CurrentVersion is still refused.
                if (schemaVersion != CurrentVersion)
                {
-                  throw new IncorrectVersionException(sqlCeVersion, CurrentVersion, UnknownVersion);
+                  throw new IncorrectVersionException(sqlCeVersion, CurrentVersion, schemaVersion);
                }
             }
          }
@@ -206,6 +206,8 @@ namespace HandyVault.Data.SqlCe
          }
          catch (SqlCeException e)
          {
+            // A failed change, such as a wrong old password, leaves the provider connected again.
+            Connection.Open();
             throw new HandyVaultSqlCeException(e);
          }
       }
@@ -1214,6 +1216,7 @@ namespace HandyVault.Data.SqlCe
          {
             using (SqlCeCommand command = connection.CreateCommand())
             {
+               command.Transaction = transaction;
                // Deleting before inserting keeps a single Version row, which GetSchemaVersion
                // reads with ExecuteScalar.
                command.CommandText = "DELETE FROM Configuration WHERE Name = 'Version';";
