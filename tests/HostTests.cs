@@ -38,13 +38,13 @@ namespace HandyVault.Tests
             PluginContextMenuEventArgs menuRequest = null;
             tree.PluginContextMenuRequest += (sender, e) => menuRequest = e;
             Rectangle bounds = tree.Nodes[0].Bounds;
-            Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2, 0));
+            PluginTests.Call(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2, 0));
             Assert.Equal(new IPluginItem[] { root }, menuRequest.Items);
 
             Point nearTop = tree.PointToScreen(new Point(5, 20));
-            Raise(tree, "OnDragOver", new DragEventArgs(new DataObject(), 0, nearTop.X, nearTop.Y, DragDropEffects.Move, DragDropEffects.None));
+            PluginTests.Call(tree, "OnDragOver", new DragEventArgs(new DataObject(), 0, nearTop.X, nearTop.Y, DragDropEffects.Move, DragDropEffects.None));
             Assert.True(PluginTests.Field<Timer>(tree, "scrollbarTimer").Enabled);
-            Raise(tree, "OnDragLeave", EventArgs.Empty);
+            PluginTests.Call(tree, "OnDragLeave", EventArgs.Empty);
             Assert.False(PluginTests.Field<Timer>(tree, "scrollbarTimer").Enabled);
 
             tree.SelectNode(folder);
@@ -88,13 +88,8 @@ namespace HandyVault.Tests
 
       private static void ClickColumn(ListView list, int column)
       {
-         Raise(list, "OnColumnClick", new ColumnClickEventArgs(column));
-      }
-
-      private static void Raise(Control control, string method, EventArgs e)
-      {
-         control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null)
-            .Invoke(control, new object[] { e });
+         typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(list, new object[] { new ColumnClickEventArgs(column) });
       }
 
       [Fact]
