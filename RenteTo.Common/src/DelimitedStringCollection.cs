@@ -225,12 +225,12 @@ namespace RenteTo.Common
             {
                 return new string[] { };
             }
-            var a = new string[collection.Count];
+            var array = new string[collection.Count];
             for (int i = 0; i < collection.Count; i++)
             {
-                a[i] = collection[i];
+                array[i] = collection[i];
             }
-            return a;
+            return array;
         }
     }
 }

@@ -39,8 +39,7 @@ namespace RenteTo.Common
             Buffer.BlockCopy(hashValue, 0, combined, 0, 16);
             Buffer.BlockCopy(salt, 0, combined, 16, 16);
 
-            var passwordHash = Convert.ToBase64String(combined);
-            return passwordHash;
+            return Convert.ToBase64String(combined);
         }
         /// <summary>
         /// Evaluates a specified password against a password hash.

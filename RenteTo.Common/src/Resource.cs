@@ -51,13 +51,11 @@ namespace RenteTo.Common
                 {
                     if (match.Groups.Count > 1)
                     {
-                        var value = match.Groups[1].Value;
-                        names.Add(value);
+                        names.Add(match.Groups[1].Value);
                     }
                     else
                     {
-                        var value = match.Value;
-                        names.Add(value);
+                        names.Add(match.Value);
                     }
                 }
             }
@@ -132,8 +130,7 @@ namespace RenteTo.Common
                 settings.XmlResolver = null;
                 using (XmlReader xmlReader = XmlReader.Create(stream, settings))
                 {
-                    var doc = new XPathDocument(xmlReader);
-                    return doc;
+                    return new XPathDocument(xmlReader);
                 }
             }
         }

@@ -13,8 +13,8 @@ namespace RenteTo.Common
         {
             if (value != null)
             {
-                var Rx = new Regex("^(\\{{0,1}([0-9a-fA-F]){8}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){12}\\}{0,1})$");
-                return Rx.IsMatch(value);
+                var regex = new Regex("^(\\{{0,1}([0-9a-fA-F]){8}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){4}-([0-9a-fA-F]){12}\\}{0,1})$");
+                return regex.IsMatch(value);
             }
             return false;
         }
