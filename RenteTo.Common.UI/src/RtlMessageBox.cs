@@ -82,7 +82,7 @@ namespace RenteTo.Common.UI
         /// <returns></returns>
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            MessageBoxOptions moptions = 0;
+            MessageBoxOptions options = 0;
 
             Control control = owner as Control;
             bool isRtl = (control != null && control.RightToLeft == RightToLeft.Yes)
@@ -90,11 +90,11 @@ namespace RenteTo.Common.UI
 
             if (isRtl)
             {
-                moptions |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
+                options |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
             }
 
             return MessageBox.Show(owner, text, caption, buttons, icon,
-                MessageBoxDefaultButton.Button1, moptions);
+                MessageBoxDefaultButton.Button1, options);
         }
     }
 }
