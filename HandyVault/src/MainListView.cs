@@ -184,13 +184,13 @@ namespace HandyVault
             Point clientPoint = this.PointToClient(new Point(e.X, e.Y));
             ListViewHitTestInfo hitTestInfo = this.HitTest(clientPoint.X, clientPoint.Y);
             IPluginItem item = GetPluginItem(hitTestInfo.Item);
-            PluginDragOverEventArgs a = new PluginDragOverEventArgs(e.Data, e.KeyState, e.AllowedEffect, e.Effect, item);
+            PluginDragOverEventArgs eventArgs = new PluginDragOverEventArgs(e.Data, e.KeyState, e.AllowedEffect, e.Effect, item);
 
-            this.OnPluginDragOver(a);
+            this.OnPluginDragOver(eventArgs);
 
             // Copying the effect back lets a plugin handler decide the cursor and the allowed
             // drop; without it the effect would stay as it was when the event arrived.
-            e.Effect = a.Effect;
+            e.Effect = eventArgs.Effect;
 
             base.OnDragOver(e);
         }
@@ -242,12 +242,12 @@ namespace HandyVault
             if (e.Button.HasFlag(MouseButtons.Right))
             {
                 IList<IPluginItem> selectedItems = this.GetSelectedPluginItems();
-                PluginContextMenuEventArgs a = new PluginContextMenuEventArgs(PluginEventSource.ListView, item, selectedItems);
+                PluginContextMenuEventArgs eventArgs = new PluginContextMenuEventArgs(PluginEventSource.ListView, item, selectedItems);
 
-                this.OnPluginContextMenuRequest(a);
+                this.OnPluginContextMenuRequest(eventArgs);
 
                 // A null ContextMenuStrip from the handlers means no menu appears for this click.
-                this.ContextMenuStrip = a.ContextMenuStrip;
+                this.ContextMenuStrip = eventArgs.ContextMenuStrip;
             }
 
             // The drag box is centred on the press point and sized by the system drag threshold;
@@ -279,17 +279,17 @@ namespace HandyVault
                 && !this.dragBox.Contains(e.X, e.Y))
             {
                 IList<IPluginItem> list = this.GetSelectedPluginItems();
-                PluginDragStartedEventArgs a = new PluginDragStartedEventArgs(e.Button, this.dragItem, list);
+                PluginDragStartedEventArgs eventArgs = new PluginDragStartedEventArgs(e.Button, this.dragItem, list);
 
-                this.OnPluginDragStarted(a);
+                this.OnPluginDragStarted(eventArgs);
 
                 // A drag runs only when a plugin supplied data and at least one effect; DoDragDrop
                 // blocks until the drop ends, after which the result is reported.
-                if (a.Data != null && a.AllowedEffects != DragDropEffects.None)
+                if (eventArgs.Data != null && eventArgs.AllowedEffects != DragDropEffects.None)
                 {
-                    DragDropEffects effects = this.DoDragDrop(a.Data, a.AllowedEffects);
+                    DragDropEffects effects = this.DoDragDrop(eventArgs.Data, eventArgs.AllowedEffects);
 
-                    this.OnPluginDragCompleted(new PluginDragCompletedEventArgs(a.Data, e.Button, this.dragItem, list, effects));
+                    this.OnPluginDragCompleted(new PluginDragCompletedEventArgs(eventArgs.Data, e.Button, this.dragItem, list, effects));
                 }
             }
 
@@ -373,9 +373,7 @@ namespace HandyVault
             if (row.ImageKey != null)
             {
                 // IndexOfKey gives -1 for an unknown key, which leaves the item without an image.
-                int imageIndex = this.SmallImageList.Images.IndexOfKey(row.ImageKey);
-
-                listViewItem.ImageIndex = imageIndex;
+                listViewItem.ImageIndex = this.SmallImageList.Images.IndexOfKey(row.ImageKey);
             }
 
             IList<PluginCell> list = row.Cells;

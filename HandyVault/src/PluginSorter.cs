@@ -254,18 +254,18 @@ namespace HandyVault
                 return Compare(pluginTreeNodeX, pluginTreeNodeY);
             }
 
-            IPluginListRow pluginListItemX = x as IPluginListRow;
-            IPluginListRow pluginListItemY = y as IPluginListRow;
-            if (pluginListItemX != null && pluginListItemY != null)
+            IPluginListRow rowX = x as IPluginListRow;
+            IPluginListRow rowY = y as IPluginListRow;
+            if (rowX != null && rowY != null)
             {
-                return Compare(pluginListItemX, pluginListItemY);
+                return Compare(rowX, rowY);
             }
 
-            PluginCell pluginListItemCellX = x as PluginCell;
-            PluginCell pluginListItemCellY = y as PluginCell;
-            if (pluginListItemCellX != null && pluginListItemCellY != null)
+            PluginCell cellX = x as PluginCell;
+            PluginCell cellY = y as PluginCell;
+            if (cellX != null && cellY != null)
             {
-                return Compare(pluginListItemCellX, pluginListItemCellY);
+                return Compare(cellX, cellY);
             }
 
             string stringX = x as string;
