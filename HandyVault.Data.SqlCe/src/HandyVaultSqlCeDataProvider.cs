@@ -225,7 +225,7 @@ namespace HandyVault.Data.SqlCe
             {
                // A new id is assigned to the caller's object, replacing any value it had. New rows
                // are never inserted as deleted.
-               entity.EntityId = System.Guid.NewGuid();
+               entity.EntityId = Guid.NewGuid();
                entity.Deleted = false;
 
                command.CommandText =
