@@ -163,11 +163,9 @@ namespace HandyVault.Services.Plugin
             get
             {
                 string viewType = Client.GetAttributeValue(Entity, AttributeSet.Layout, "View");
-                EntityType entityType;
                 if (String.IsNullOrEmpty(viewType))
                 {
-                    entityType = Client.GetEntityType(Entity.TypeName);
-                    viewType = entityType.DefaultView;
+                    viewType = Client.GetEntityType(Entity.TypeName).DefaultView;
                 }
                 Client.SetAttributeValue(Entity, AttributeSet.Layout, "View", viewType);
 

@@ -73,7 +73,7 @@ public sealed class GridView : DataGridView
                     if (row.Length > 0)
                         row.Append('\t');
 
-                    row.Append(Rows[rowIndex].Cells[colIndex].Value);
+                    row.Append(cell.Value);
                 }
             }
 

@@ -530,17 +530,17 @@ namespace HandyVault.Services.Plugin
 
         private void NewFile()
         {
-            using (var sfd = new SaveFileDialog())
+            using (var fileDialog = new SaveFileDialog())
             {
-                sfd.Title = Resources.ServicePlugin_SaveFileDialog_NewFile;
-                sfd.Filter = Resources.ServicePlugin_SaveFileDialog_Filter;
-                if (sfd.ShowDialog(this) == DialogResult.OK)
+                fileDialog.Title = Resources.ServicePlugin_SaveFileDialog_NewFile;
+                fileDialog.Filter = Resources.ServicePlugin_SaveFileDialog_Filter;
+                if (fileDialog.ShowDialog(this) == DialogResult.OK)
                 {
                     // The save dialog has already asked before overwriting. Removing any existing
                     // file makes Create start from an empty path instead of an old database;
                     // File.Delete does not throw when the file is absent.
-                    File.Delete(sfd.FileName);
-                    NewFile(sfd.FileName);
+                    File.Delete(fileDialog.FileName);
+                    NewFile(fileDialog.FileName);
                 }
             }
         }
@@ -581,23 +581,23 @@ namespace HandyVault.Services.Plugin
 
         private void OpenFile()
         {
-            using (var sfd = new SaveFileDialog())
+            using (var fileDialog = new SaveFileDialog())
             {
                 // A save dialog is used for opening so the user can also type a name that does not
                 // exist yet. CreatePrompt asks first, and such a name is routed to NewFile below.
-                sfd.CreatePrompt = true;
-                sfd.OverwritePrompt = false;
-                sfd.Title = Resources.ServicePlugin_SaveFileDialog_OpenFile;
-                sfd.Filter = Resources.ServicePlugin_SaveFileDialog_Filter;
-                if (sfd.ShowDialog(this) == DialogResult.OK)
+                fileDialog.CreatePrompt = true;
+                fileDialog.OverwritePrompt = false;
+                fileDialog.Title = Resources.ServicePlugin_SaveFileDialog_OpenFile;
+                fileDialog.Filter = Resources.ServicePlugin_SaveFileDialog_Filter;
+                if (fileDialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    if (File.Exists(sfd.FileName))
+                    if (File.Exists(fileDialog.FileName))
                     {
-                        OpenFile(sfd.FileName);
+                        OpenFile(fileDialog.FileName);
                     }
                     else
                     {
-                        NewFile(sfd.FileName);
+                        NewFile(fileDialog.FileName);
                     }
                 }
             }

@@ -21,11 +21,11 @@ namespace HandyVault.Services.Plugin.Extras
             if (node == null)
                 throw new ArgumentNullException("node");
 
-            using (SaveFileDialog dlg = new SaveFileDialog())
+            using (SaveFileDialog dialog = new SaveFileDialog())
             {
-                dlg.Filter = Properties.Resources.CsvFileIntegration_Filter;
-                if (dlg.ShowDialog() == DialogResult.OK)
-                    ExportCsvFile(node, dlg.FileName);
+                dialog.Filter = Properties.Resources.CsvFileIntegration_Filter;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    ExportCsvFile(node, dialog.FileName);
             }
         }
 
@@ -82,13 +82,13 @@ namespace HandyVault.Services.Plugin.Extras
             if (parentNode == null)
                 throw new ArgumentNullException("parentNode");
 
-            using (OpenFileDialog dlg = new OpenFileDialog())
+            using (OpenFileDialog dialog = new OpenFileDialog())
             {
-                dlg.Filter = Properties.Resources.CsvFileIntegration_Filter;
-                dlg.Multiselect = true;
-                if (dlg.ShowDialog() == DialogResult.OK)
+                dialog.Filter = Properties.Resources.CsvFileIntegration_Filter;
+                dialog.Multiselect = true;
+                if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    foreach (string fileName in dlg.FileNames)
+                    foreach (string fileName in dialog.FileNames)
                     {
                         // Expanding before each import makes the host load the node's children
                         // before the new folder is added and refreshed.

@@ -28,9 +28,9 @@ namespace HandyVault.Services.Plugin.Extras
         /// </summary>
         private static void InternetExplorerDocumentComplete(object browser, ref object url)
         {
-            SHDocVw.InternetExplorer ie = (SHDocVw.InternetExplorer)browser;
+            SHDocVw.InternetExplorer internetExplorer = (SHDocVw.InternetExplorer)browser;
 
-            HTMLDocument document = (HTMLDocument)ie.Document;
+            HTMLDocument document = (HTMLDocument)internetExplorer.Document;
             IHTMLElementCollection inputs = document.getElementsByTagName("input");
             StringCollection fields = new StringCollection();
 

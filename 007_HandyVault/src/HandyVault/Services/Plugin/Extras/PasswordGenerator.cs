@@ -88,12 +88,12 @@ namespace HandyVault.Services.Plugin.Extras
 			var maximumSpecial = specialTextBox.Text.Length == 0 ? 0 : (int)(maximumSpecialNumericUpDown.Value - minimumSpecialNumericUpDown.Value);
 			// Next excludes its bound, so one is added for the target length to run from the minimum
 			// to the maximum; with the defaults 10 and 12 it is 10, 11 or 12.
-			var maximum = (int)minimumPasswordNumericUpDown.Value +
+			var targetLength = (int)minimumPasswordNumericUpDown.Value +
 				random.Next((int)(maximumPasswordNumericUpDown.Value - minimumPasswordNumericUpDown.Value) + 1);
 			// A draw that lands on a used-up set adds nothing and the loop draws again. SetMaximum
 			// keeps the length bounds at or below the sum of the per-set maxima, and the loop also
 			// ends once every allowance is used, which a cleared set can make happen first.
-			while (password.Length < maximum && maximumUpper + maximumLower + maximumNumbers + maximumSpecial > 0)
+			while (password.Length < targetLength && maximumUpper + maximumLower + maximumNumbers + maximumSpecial > 0)
 			{
 				switch (random.Next(4))
 				{
