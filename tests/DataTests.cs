@@ -77,8 +77,8 @@ namespace HandyVault.Tests
 
             provider.SetAttributeValue(first, AttributeSet.Attribute, "User", " joe ");
             provider.SetAttributeValue(first, AttributeSet.Attribute, "User", "ann");
-            provider.SetAttributeValue(first, AttributeSet.Layout, "View", "Grid");
-            Assert.Equal("ann", provider.GetAttributeValue(first, AttributeSet.Context, "User"));
+            provider.SetAttributeValue(first, AttributeSet.Configuration, "View", "Grid");
+            Assert.Equal("ann", provider.GetAttributeValue(first, AttributeSet.Attribute, "User"));
             Assert.Equal("Grid", provider.GetAttributeValue(first, AttributeSet.Configuration, "View"));
 
             provider.UpdateAttributeValues(second, AttributeSet.Attribute, new NameValueCollection { { "Pin", "1" }, { "Url", "u" } });

@@ -84,16 +84,16 @@ namespace HandyVault.Tests
             Entity accounts = vault.Child(imported, "Accounts");
             Assert.Equal(new[] { "Mail", "Row 2" }, vault.Names(accounts));
             Entity mail = vault.Child(accounts, "Mail");
-            Assert.Equal("a,\"b\"", root.Client.GetAttributeValue(mail, AttributeSet.Context, "Password"));
-            Assert.Equal("mail.example", root.Client.GetAttributeValue(mail, AttributeSet.Context, "Site"));
+            Assert.Equal("a,\"b\"", root.Client.GetAttributeValue(mail, AttributeSet.Attribute, "Password"));
+            Assert.Equal("mail.example", root.Client.GetAttributeValue(mail, AttributeSet.Attribute, "Site"));
             Entity notes = vault.Child(imported, "Notes");
             Assert.Equal("remember the milk", root.Client.GetText(notes));
-            Assert.Equal("Text", root.Client.GetAttributeValue(notes, AttributeSet.Layout, "View"));
+            Assert.Equal("Text", root.Client.GetAttributeValue(notes, AttributeSet.Configuration, "View"));
             Assert.Equal("<p>page</p>", root.Client.GetText(vault.Child(vault.Child(imported, "Inner"), "Page")));
 
             var accountsNode = new EntityNode(PluginTests.Plugin(form), form, root.Client, root, accounts);
             string csv = Path.Combine(TempFolder(), "out.csv");
-            root.Client.SetAttributeValue(mail, AttributeSet.Context, "Site", "mail\nexample");
+            root.Client.SetAttributeValue(mail, AttributeSet.Attribute, "Site", "mail\nexample");
             CallStatic(typeof(CsvFileIntegration), "ExportCsvFile", accountsNode, csv);
             Assert.Equal(new[] { "Name,Password,Site", "Mail,\"a,\"\"b\"\"\",\"mail", "example\"", "Row 2,123,bank.example" }, File.ReadAllLines(csv));
 
@@ -139,7 +139,7 @@ namespace HandyVault.Tests
          {
             EntityNode root = PluginTests.NewVault(form, DataTests.NewFileName(), "p");
             EntityNode item = PluginTests.NewChild(form, root, "Item");
-            root.Client.SetAttributeValue(item.Entity, AttributeSet.Context, "User", "joe");
+            root.Client.SetAttributeValue(item.Entity, AttributeSet.Attribute, "User", "joe");
 
             PluginTests.RequestMenu(form, item);
             PluginTests.WhenShown<InputMappingForm>(dialog =>

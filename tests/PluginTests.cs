@@ -275,7 +275,7 @@ namespace HandyVault.Tests
 
             // A folder whose children were never loaded reads the moved record from the file.
             EntityNode unopened = root.GetChildNode(root.Client.CreateEntity(root.Entity, "Folder", "unopened", true));
-            root.Client.SetAttributeValue(unopened.Entity, AttributeSet.Layout, "ListColumns", "Password");
+            root.Client.SetAttributeValue(unopened.Entity, AttributeSet.Configuration, "ListColumns", "Password");
             form.RefreshNode(root);
             Assert.Single(second.Cells);
             Call(plugin, "HostPluginDragDrop", form, new PluginDragDropEventArgs(new DataObject(new List<EntityNode> { second }), 1, DragDropEffects.Move, DragDropEffects.Move, unopened));
@@ -300,7 +300,7 @@ namespace HandyVault.Tests
             grid.Rows.Add("Password", "secret");
             grid.Rows.Add("User", "joe");
             grid.SaveContext();
-            Assert.Equal("secret", item.Client.GetAttributeValue(item.Entity, AttributeSet.Context, "Password"));
+            Assert.Equal("secret", item.Client.GetAttributeValue(item.Entity, AttributeSet.Attribute, "Password"));
             var formatting = new DataGridViewCellFormattingEventArgs(1, 0, "secret", typeof(string), new DataGridViewCellStyle());
             Call(grid, "OnCellFormatting", formatting);
             Assert.Equal("••••••", formatting.Value);

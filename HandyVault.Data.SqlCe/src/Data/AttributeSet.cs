@@ -2,23 +2,18 @@ namespace HandyVault.Data
 {
    /// <summary>
    /// The sets of named values that an entity holds; the numbers are what the Attributes table
-   /// stores. Some sets go by more than one name.
+   /// stores.
    /// </summary>
    public enum AttributeSet
    {
       /// <summary>An item's fields: its names and values.</summary>
       Attribute = 0,
-      Context = Attribute,
-      Text = Attribute,
 
       /// <summary>The entity's view settings.</summary>
       Configuration = 1,
-      Layout = Configuration,
-      Local = Configuration,
 
       /// <summary>Maps a web form's field names to the item's fields.</summary>
       InputMap = 2,
-      Identifiers = InputMap,
 
       /// <summary>The pages of the entity's text.</summary>
       Blob = 3

@@ -45,7 +45,7 @@ namespace HandyVault.Services.Plugin
                 if (cells == null)
                 {
                     IList<PluginColumnHeader> columns = ParentEntityNode.Columns;
-                    NameValueCollection values = Client.GetAttributeValues(Entity, AttributeSet.Text);
+                    NameValueCollection values = Client.GetAttributeValues(Entity, AttributeSet.Attribute);
                     cells = new List<PluginCell>(columns.Count);
 
                     cells.Add(new PluginCell { Text = Text });
@@ -90,7 +90,7 @@ namespace HandyVault.Services.Plugin
             {
                 if (columns == null)
                 {
-                    NameValueCollection values = Client.GetAttributeValues(Entity, AttributeSet.Layout);
+                    NameValueCollection values = Client.GetAttributeValues(Entity, AttributeSet.Configuration);
 
                     DelimitedStringCollection names = new DelimitedStringCollection(values["ListColumns"]);
                     DelimitedStringCollection widths = new DelimitedStringCollection(values["ListWidths"]);
@@ -162,12 +162,12 @@ namespace HandyVault.Services.Plugin
         {
             get
             {
-                string viewType = Client.GetAttributeValue(Entity, AttributeSet.Layout, "View");
+                string viewType = Client.GetAttributeValue(Entity, AttributeSet.Configuration, "View");
                 if (String.IsNullOrEmpty(viewType))
                 {
                     viewType = Client.GetEntityType(Entity.TypeName).DefaultView;
                 }
-                Client.SetAttributeValue(Entity, AttributeSet.Layout, "View", viewType);
+                Client.SetAttributeValue(Entity, AttributeSet.Configuration, "View", viewType);
 
                 switch (viewType.ToUpperInvariant())
                 {
@@ -202,11 +202,11 @@ namespace HandyVault.Services.Plugin
                     widths.Add(column.Width.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
-                // The whole layout set is read and written back so that other layout values such
+                // The whole configuration set is read and written back so that other values such
                 // as "ListColumns" and "View" are kept.
-                NameValueCollection values = Client.GetAttributeValues(Entity, AttributeSet.Layout);
+                NameValueCollection values = Client.GetAttributeValues(Entity, AttributeSet.Configuration);
                 values["ListWidths"] = widths.ToString();
-                Client.UpdateAttributeValues(Entity, AttributeSet.Layout, values);
+                Client.UpdateAttributeValues(Entity, AttributeSet.Configuration, values);
             }
         }
 

@@ -38,7 +38,7 @@ public sealed class GridView : DataGridView
         Columns[0].Width = 100;
         Columns[1].Width = 300;
 
-        var values = entityNode.Client.GetAttributeValues(entityNode.Entity, AttributeSet.Context);
+        var values = entityNode.Client.GetAttributeValues(entityNode.Entity, AttributeSet.Attribute);
         foreach (String key in values)
             Rows.Add(key, values[key]);
 
@@ -135,7 +135,7 @@ public sealed class GridView : DataGridView
                 values.Add(key, value);
             }
 
-        EntityNode.Client.UpdateAttributeValues(EntityNode.Entity, AttributeSet.Context, values);
+        EntityNode.Client.UpdateAttributeValues(EntityNode.Entity, AttributeSet.Attribute, values);
     }
 
     public void Undo()

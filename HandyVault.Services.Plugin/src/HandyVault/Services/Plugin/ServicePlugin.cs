@@ -154,7 +154,7 @@ namespace HandyVault.Services.Plugin
         {
             // The visible columns are kept as one delimited string in the entity's local
             // attributes, under "ListColumns".
-            var stringCollection = new DelimitedStringCollection(contextEntityNode.Client.GetAttributeValue(contextEntityNode.Entity, AttributeSet.Local, "ListColumns"));
+            var stringCollection = new DelimitedStringCollection(contextEntityNode.Client.GetAttributeValue(contextEntityNode.Entity, AttributeSet.Configuration, "ListColumns"));
 
             using (var columnsDialog = new ColumnsDialog())
             {
@@ -165,7 +165,7 @@ namespace HandyVault.Services.Plugin
                 {
                     stringCollection.Clear();
                     stringCollection.AddRange(columnsDialog.AddedColumns.ToArray());
-                    contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Local, "ListColumns", stringCollection.ToString());
+                    contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Configuration, "ListColumns", stringCollection.ToString());
                     // Invalidate before refresh so the node reloads its columns instead of reusing
                     // cached data.
                     contextEntityNode.Invalidate();
@@ -288,7 +288,7 @@ namespace HandyVault.Services.Plugin
 
             if (isItem)
             {
-                string viewSetting = contextEntityNode.Client.GetAttributeValue(contextEntityNode.Entity, AttributeSet.Local, "View");
+                string viewSetting = contextEntityNode.Client.GetAttributeValue(contextEntityNode.Entity, AttributeSet.Configuration, "View");
                 // An unrecognised View value leaves the check marks as they were for the last item
                 // shown.
                 switch (viewSetting.ToUpperInvariant())
@@ -733,19 +733,19 @@ namespace HandyVault.Services.Plugin
         {
             // The stored view value is "Combo", which the context menu matches case-insensitively
             // to the Both item.
-            contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Local, "View", "Combo");
+            contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Configuration, "View", "Combo");
             Host.RefreshNode(contextEntityNode);
         }
 
         private void ViewGridToolStripMenuItemClick(object sender, EventArgs e)
         {
-            contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Local, "View", "Grid");
+            contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Configuration, "View", "Grid");
             Host.RefreshNode(contextEntityNode);
         }
 
         private void ViewTextToolStripMenuItemClick(object sender, EventArgs e)
         {
-            contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Local, "View", "Text");
+            contextEntityNode.Client.SetAttributeValue(contextEntityNode.Entity, AttributeSet.Configuration, "View", "Text");
             Host.RefreshNode(contextEntityNode);
         }
 

@@ -61,7 +61,7 @@ namespace HandyVault.Services.Plugin.Extras
                         continue;
 
                     writer.Write(Quoted(child.Name));
-                    values = node.Client.GetAttributeValues(child, AttributeSet.Text);
+                    values = node.Client.GetAttributeValues(child, AttributeSet.Attribute);
                     foreach (string attributeName in attributeNames)
                     {
                         value = values[attributeName];
@@ -149,7 +149,7 @@ namespace HandyVault.Services.Plugin.Extras
                         }
 
                         Entity entity = client.CreateEntity(parentEntity, "Item", name, false);
-                        client.UpdateAttributeValues(entity, AttributeSet.Text, values);
+                        client.UpdateAttributeValues(entity, AttributeSet.Attribute, values);
                     }
                 }
             }

@@ -23,7 +23,7 @@ namespace HandyVault.Services.Plugin.Extras
 
         /// <summary>
         /// After each page load, every named input is recorded in Fields. Where the record's
-        /// "Identifiers" set maps a field name to an attribute, that attribute's text value is put
+        /// "InputMap" set maps a field name to an attribute, that attribute's text value is put
         /// in the field.
         /// </summary>
         private static void InternetExplorerDocumentComplete(object browser, ref object url)
@@ -41,8 +41,8 @@ namespace HandyVault.Services.Plugin.Extras
                 NameValueCollection identifiers = null;
                 if (entityNode!=null)
                 {
-                    lastValues = entityNode.Client.GetAttributeValues(entityNode.Entity, AttributeSet.Text);
-                    identifiers = entityNode.Client.GetAttributeValues(entityNode.Entity, AttributeSet.Identifiers);
+                    lastValues = entityNode.Client.GetAttributeValues(entityNode.Entity, AttributeSet.Attribute);
+                    identifiers = entityNode.Client.GetAttributeValues(entityNode.Entity, AttributeSet.InputMap);
                 }
                 foreach (var inputObject in inputs)
                 {
@@ -53,7 +53,7 @@ namespace HandyVault.Services.Plugin.Extras
 
                         if (lastValues!=null && identifiers!=null)
                         {
-                            // Identifiers map a form field name to an attribute name. Unmapped
+                            // The input map pairs a form field name with an attribute name. Unmapped
                             // fields keep whatever the page put there.
                             string attributeName = identifiers[input.name];
                             if (attributeName != null)

@@ -56,9 +56,9 @@ public static class XmlFileIntegration
         writer.WriteAttributeString("name", entity.Name);
         writer.WriteAttributeString("type", entity.TypeName);
 
-        // The Context set is written under the name "Data", so export names differ from the
+        // The Attribute set is written under the name "Data", so export names differ from the
         // AttributeSet names.
-        ExportXml(client, entity, writer, AttributeSet.Context, "Data");
+        ExportXml(client, entity, writer, AttributeSet.Attribute, "Data");
         ExportXml(client, entity, writer, AttributeSet.Configuration, "Configuration");
         ExportXml(client, entity, writer, AttributeSet.InputMap, "InputMap");
 
